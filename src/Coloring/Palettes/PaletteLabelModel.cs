@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace ArtColoringBook.Coloring.Palettes
+{
+	[System.Serializable]
+	public class PaletteLabelModel
+	{
+		public string name;
+		public Sprite icon;
+		public Packs packs;
+	}
+}

@@ -1,0 +1,77 @@
+using UnityEngine;
+using System.Collections;
+using System.IO;
+
+namespace ArtColoringBook.Utils.Loading
+{
+
+    public class CTextureLoader : ILoader
+    {
+        protected bool ready;
+        protected string path;
+        protected Texture2D texture;
+
+        public CTextureLoader(string path)
+        {
+            this.path = path;
+            this.ready = false;
+            this.texture = null;
+        }
+
+        public Texture2D GetTexture()
+        {
+            return texture;
+        }
+
+        public IEnumerator Loading()
+        {
+            if (texture != null)
+            {
+                yield break;
+            }
+            // The 4x4 size is replaced by LoadImage or LoadImageIntoTexture with the image's real
+            // size.
+            texture = new Texture2D(4, 4, TextureFormat.ARGB32, false);
+        
+            if (path.Contains("file:///"))
+            {
+                string resPath = path.Replace("file:///", string.Empty);
+                bool isNotWWWImage = false;
+                try
+                {
+                    byte[] texBytes = File.ReadAllBytes(resPath);
+                    texture.LoadImage(texBytes);
+                }
+                catch (System.Exception )
+                {
+                    // A failed read leaves the 4x4 texture in place and still ends as ready.
+                    Debug.Log("ACBA: FAILED");
+                    isNotWWWImage = true;
+                }
+            }
+            else
+            {
+                float time = Time.realtimeSinceStartup;
+                WWW www;
+                // Retries without limit or delay until a request has no error.
+                do
+                {
+                    www = new WWW(path);
+                    yield return www;
+                } while (!string.IsNullOrEmpty(www.error));
+                www.LoadImageIntoTexture(texture as Texture2D);
+                Debug.Log("CTexture Loader Load Time " + (Time.realtimeSinceStartup - time));
+                www.Dispose();
+                // Frees assets left unreferenced once the request is disposed.
+                Resources.UnloadUnusedAssets();
+            }
+
+            ready = true;
+        }
+
+        public bool IsReady()
+        {
+            return ready;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+using System.IO;
+
+namespace ArtColoringBook.Utils.Loading
+{
+    /// <summary>
+    /// Writes bytes or text to a file; meant to be run on a worker thread through Do.
+    /// </summary>
+    public class Saver : TheadAction
+    {
+        public readonly string path;
+        public readonly byte[] bytes;
+        public readonly string text;
+
+        public Saver(string p, byte[] bs)
+        {
+            this.path = p;
+            this.bytes = bs;
+        }
+
+        public Saver(string p, string t)
+        {
+            this.path = p;
+            this.text = t;
+        }
+
+
+        public override void Do()
+        {
+            // Bytes take priority over text; with neither set, nothing is written but the action
+            // still ends as ready.
+            if (bytes != null)
+            {
+                File.WriteAllBytes(path, bytes);
+            } else if (text != null)
+            {
+                File.WriteAllText(path, text);
+            }
+            SetReady();
+        }
+
+        protected void Save(string path, byte[] bytes)
+        {
+            FileStream file = File.Open(path, FileMode.Create);
+            BinaryWriter binaryReader = new BinaryWriter(file);
+            binaryReader.Write(bytes);
+            file.Close();
+        }
+    }
+}
