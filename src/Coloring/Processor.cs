@@ -311,7 +311,7 @@ namespace ArtColoringBook.Coloring
 			yield return StartCoroutine(CController.Instance.courier.SavingProgress(target, illustration.sketch));
 		}
 
-		public IEnumerator SavingPreview(bool share)
+		public IEnumerator SavingPreview(bool share = false)
 		{
 			Texture2D target = illustration.target.GetTexture();
 			Texture2D reference = (Texture2D)illustration.reference.texture;

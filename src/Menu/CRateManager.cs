@@ -1,10 +1,8 @@
 using UnityEngine;
 using DG.Tweening;
 using ArtColoringBook.Core;
-using ArtColoringBook.UI.Localization.Components;
 using ArtColoringBook.Menu.Popups;
 using VacuumShaders;
-using ArtColoringBook.Events;
 
 namespace ArtColoringBook.Menu
 {

@@ -266,11 +266,11 @@ namespace ArtColoringBook.Utils
             loading = true;
 
             string path = sketch.progressPath;
-            // With no progress file this returns early and the busy flag stays true, so any loader
-            // that waits on the flag is held until Restart.
+            // With no progress file this returns early and clears the busy flag.
             if (!File.Exists(path))
             {
                 tempTexture = null;
+                loading = false;
                 yield break;
             }
             else
@@ -322,7 +322,7 @@ namespace ArtColoringBook.Utils
             time = Time.realtimeSinceStartup;
             tempMapBuilder = new MapBuilder();
             ArtColoringBook.JSON.Map map = loader.GetObject<ArtColoringBook.JSON.Map>();
-            // A map that is missing or fails to parse returns early with the busy flag still set.
+            // A map that is missing or fails to parse returns early, clearing the busy flag.
             if(map != null) {
                 tempMapBuilder.Load(map);
             } else {
@@ -330,6 +330,7 @@ namespace ArtColoringBook.Utils
                     OnConnectionFailed();
                 }
                 tempMapBuilder = null;
+                loading = false;
                 yield break;
             }
             loading = false;

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ArtColoringBook.JSON;
-using ArtColoringBook.Config;
 using ArtColoringBook.Coloring;
-using ArtColoringBook.Network;
 using ArtColoringBook.Core;
 
 namespace ArtColoringBook.Coloring.Palettes{

@@ -3,6 +3,7 @@ using UnityEngine;
 using JSON = ArtColoringBook.JSON;
 
 using ArtColoringBook.Core;
+using ArtColoringBook.Utils;
 using UnityEngine.UI;
 
 namespace ArtColoringBook.Coloring.Palettes
