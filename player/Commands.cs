@@ -272,7 +272,7 @@ namespace Player
                         parts.Add("\"" + t.text + "\"");
                         break;
                     case RawImage r:
-                        parts.Add("raw " + (r.texture != null ? r.texture.width + "x" + r.texture.height : "none") + (r.enabled ? string.Empty : " hidden"));
+                        parts.Add("raw " + (r.texture != null ? r.texture.width + "x" + r.texture.height : "none") + (r.color != Color.white ? " " + Hex(r.color) : string.Empty) + (r.enabled ? string.Empty : " hidden"));
                         placed = true;
                         break;
                     case Image i:

@@ -33,6 +33,9 @@ namespace Player
             ServerBase = serverBase.TrimEnd('/');
             Runtime.RegisterScene("Login", () => LoginScene.Build(ServerBase));
             Runtime.RegisterScene("Menu", MenuScene.Build);
+            Runtime.RegisterScene("AdmobTest", AdmobTestScene.Build);
+            Runtime.RegisterScene("Coloring", ColoringScene.Build);
+            Runtime.RegisterScene("Share", ShareScene.Build);
             // Coloring, Share and AdmobTest register here with their builders
             // (Scenes/ColoringScene.cs, ShareScene.cs, AdmobTestScene.cs).
         }

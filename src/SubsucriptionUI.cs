@@ -57,7 +57,7 @@ public class SubsucriptionUI : MonoBehaviour
 
     protected void UpdateButtons()
     {
-        autoDescriptionText.text = (string)("3-days free trial, then" + (MonthlySubsPrice != null ? MonthlySubsPrice.text : null) + ", auto renewing");
+        autoDescriptionText.text = (string)("3-days free trial, then " + (MonthlySubsPrice != null ? MonthlySubsPrice.text : null) + ", auto renewing");
 
         if (!JalleraMonatization.Instance.CanAgainWeeklySubsucribe())
         {

@@ -68,6 +68,7 @@ namespace Player.Scenes
 
             Stock stock = Child(root, "Stock").AddComponent<Stock>();
             Templates.BuildMenu(stock);
+            PaletteTemplates.Build(stock);
             controller.stock = stock;
 
             controller.social = Child(root, "Social").AddComponent<CSocial>();

@@ -1,9 +1,13 @@
+using System;
 using System.Collections.Generic;
 using ArtColoringBook.Menu;
 using ArtColoringBook.Menu.Popups;
 using ArtColoringBook.Utils;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Player.Scenes
 {
@@ -184,7 +188,7 @@ namespace Player.Scenes
             return moreGames;
         }
 
-        /// <summary>The rating flow's three popups, hidden; their buttons call the rate manager.</summary>
+        /// <summary>The rating flow's three popups, hidden; their buttons call the rate manager; their colliders keep taps from the racks.</summary>
         private static CRateManager RateManager(Transform parent)
         {
             GameObject go = Ui.Node("RateManager", parent, 0, 0, 0, 0);
@@ -207,34 +211,74 @@ namespace Player.Scenes
             GameObject go = Ui.Node(name, parent, 0, 0, 900, 600);
             Ui.Image(go, "popup_background", Color.white);
             Ui.Text(name + "Title", go.transform, 0, 150, 800, 100, title);
+            go.AddComponent<BoxCollider2D>();
             CPopup popup = go.AddComponent<CPopup>();
             popup.closeButton = Ui.Button(name + "Close", go.transform, 400, 250, 80, 80, "X", null);
             go.SetActive(false);
             return popup;
         }
 
-        /// <summary>The subscription popup with its offer buttons and prices, hidden.</summary>
+        /// <summary>
+        /// The subscription popup, active and shown by its Animator's "Open"/"Close" states. Each
+        /// offer button calls its Handle… method (a persistent call, which Unity resolves even on
+        /// non-public methods) and buys its product through its IAPButton, whose events reach the
+        /// popup's Success… and OnSuccess/OnFail handlers.
+        /// </summary>
         private static SubsucriptionUI Subscription(Transform parent)
         {
             GameObject go = Ui.Node("SubscriptionPopup", parent, 0, 0, 1000, 1500);
             Ui.Image(go, "subscription_background", Color.white);
             go.AddComponent<Animator>();
+            go.AddComponent<CanvasGroup>();
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<OpenCloseClips>();
             SubsucriptionUI ui = go.AddComponent<SubsucriptionUI>();
             Transform t = go.transform;
             ui.closeButton = Ui.Button("SubscriptionClose", t, 450, 700, 80, 80, "X", null);
-            ui.freeWeeklySupsctictionButton = Ui.Button("FreeWeekButton", t, 0, 400, 800, 150, "Free week", null);
-            ui.weeklySupsctictionButton = Ui.Button("WeekButton", t, 0, 200, 800, 150, "Week", null);
-            ui.monthlySupsctictionButton = Ui.Button("MonthButton", t, 0, 0, 800, 150, "Month", null);
-            ui.yearSupsctictionButton = Ui.Button("YearButton", t, 0, -200, 800, 150, "Year", null);
-            ui.RemoveAdsButton = Ui.Button("RemoveAdsButton", t, 0, -400, 800, 150, "Remove ads", null);
-            ui.restorePurchasesButton = Ui.Button("RestoreButton", t, 0, -600, 800, 100, "Restore purchases", null);
-            ui.WeeklySubsPrice = Ui.Text("WeeklyPrice", ui.weeklySupsctictionButton.transform, 300, 0, 200, 100, string.Empty);
-            ui.MonthlySubsPrice = Ui.Text("MonthlyPrice", ui.monthlySupsctictionButton.transform, 300, 0, 200, 100, string.Empty);
-            ui.YearlySubsPrice = Ui.Text("YearlyPrice", ui.yearSupsctictionButton.transform, 300, 0, 200, 100, string.Empty);
-            ui.RemoveAdsPrice = Ui.Text("RemoveAdsPrice", ui.RemoveAdsButton.transform, 300, 0, 200, 100, string.Empty);
+            ui.freeWeeklySupsctictionButton = Offer(ui, "FreeWeekButton", 400, "Free week", JalleraIAPManager.WeeklySubscriptionId, "HandleBuyWeekSubscription", ui.SuccessWeeklySubscription, out _);
+            ui.weeklySupsctictionButton = Offer(ui, "WeekButton", 200, "Week", JalleraIAPManager.WeeklySubscriptionId, "HandleBuyWeekSubscription", ui.SuccessWeeklySubscription, out ui.WeeklySubsPrice);
+            ui.monthlySupsctictionButton = Offer(ui, "MonthButton", 0, "Month", JalleraIAPManager.MonthlySubscriptionId, "HandleBuyMonthSubscription", ui.SuccessMonthlySubscription, out ui.MonthlySubsPrice);
+            ui.yearSupsctictionButton = Offer(ui, "YearButton", -200, "Year", JalleraIAPManager.YearlySubscriptionId, "HandleBuyYearSubscription", ui.SuccessYearlySubscription, out ui.YearlySubsPrice);
+            ui.RemoveAdsButton = Offer(ui, "RemoveAdsButton", -400, "Remove ads", JalleraIAPManager.RemoveAdsId, "HandlerRemoveAds", ui.SuccessRemoveAds, out ui.RemoveAdsPrice);
+            ui.restorePurchasesButton = Ui.Button("RestoreButton", t, 0, -600, 800, 100, "Restore purchases", Persistent(ui, "HandleRestorePurchases"));
             ui.autoDescriptionText = Ui.Text("AutoDescription", t, 0, -700, 900, 80, string.Empty);
-            go.SetActive(false);
             return ui;
+        }
+
+        private static Button Offer(SubsucriptionUI ui, string name, float y, string label, string productId, string handler, UnityAction<Product> success, out Text price)
+        {
+            Button button = Ui.Button(name, ui.transform, 0, y, 800, 150, label, Persistent(ui, handler));
+            price = Ui.Text(name + "Price", button.transform, 300, 0, 200, 100, string.Empty);
+            IAPButton iap = button.gameObject.AddComponent<IAPButton>();
+            iap.productId = productId;
+            iap.priceText = price;
+            iap.onPurchaseComplete.AddListener(success);
+            iap.onPurchaseComplete.AddListener(ui.OnSuccess);
+            iap.onPurchaseFailed.AddListener(ui.OnFail);
+            return button;
+        }
+
+        /// <summary>A scene listener on a method of the target found by name, public or not.</summary>
+        private static UnityAction Persistent(Object target, string method)
+        {
+            return (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, method);
+        }
+    }
+
+    /// <summary>
+    /// The popup's animation clips: the "Open" state shows it (CanvasGroup visible, interactable,
+    /// taking taps; its collider keeps them from the scene under it), any other state or none hides it.
+    /// </summary>
+    public class OpenCloseClips : MonoBehaviour
+    {
+        protected void Update()
+        {
+            bool open = GetComponent<Animator>().PlayedState == "Open";
+            CanvasGroup group = GetComponent<CanvasGroup>();
+            group.alpha = open ? 1f : 0f;
+            group.interactable = open;
+            group.blocksRaycasts = open;
+            GetComponent<BoxCollider2D>().enabled = open;
         }
     }
 }

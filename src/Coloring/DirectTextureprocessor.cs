@@ -84,7 +84,32 @@ namespace ArtColoringBook.Coloring {
             return (Texture2D)parent.image.texture;
         }
 
+        /// <summary>
+        /// Replays fills whose hits are in the parent's rect units, as history keeps them: a plain
+        /// fill refills its zone, pastel points are drawn as a stroke in the zone of the run's
+        /// first point, and a null ends the run.
+        /// </summary>
         public void Fill(FillType[] fillTypes, Vector2[] hits, int[] indexes) {
+            if (!IsReady()) return;
+
+            Rect rect = ((RectTransform)parent.transform).rect;
+            int zone = -1;
+            for (int i = 0; i < fillTypes.Length; i++) {
+                if (fillTypes[i] == null) {
+                    Release();
+                    zone = -1;
+                    continue;
+                }
+                Vector2 hit = new Vector2(hits[i].x / rect.width * GetWidth(), hits[i].y / rect.height * GetHeight());
+                int index = indexes[i];
+                if (fillTypes[i].Type == Palettes.SampleType.PASTEL) {
+                    if (zone < 0) zone = index;
+                    index = zone;
+                    fillTypes[i].SetIndex(zone, hits[i]);
+                }
+                Fill(fillTypes[i], index, hit, hit);
+            }
+            Release();
         }
 
         /// <summary>
@@ -173,8 +198,8 @@ namespace ArtColoringBook.Coloring {
         }
 
         /// <summary>
-        /// Pastel hits are buffered and drawn as segments; the fill type is captured only when the
-        /// queue is first created and kept afterwards.
+        /// Pastel hits are buffered and drawn as segments; the fill type is captured when a queue
+        /// is created, so each batch after a Release takes the stroke's own fill type.
         /// </summary>
         protected void PastelFill(FillType fillType, Vector2 hit, Vector2 prevHit) {
             if (queue == null) {
@@ -184,7 +209,7 @@ namespace ArtColoringBook.Coloring {
 
             queue.Enqueue(hit);
 
-            // Drawing starts on the third point; Release then empties the queue, so each batch
+            // Drawing starts on the third point; Release then drops the queue, so each batch
             // after that begins without the last point of the previous one.
             if (queue.Count > 2) Release();
         }
@@ -243,6 +268,9 @@ namespace ArtColoringBook.Coloring {
                     current = next;
                 }
             }
+            GetTexture().SetPixels(colors);
+            GetTexture().Apply();
+            queue = null;
 
             Debug.Log("Released: " + Mathf.RoundToInt((Time.realtimeSinceStartup - time) * 100) / 100f);
         }

@@ -123,7 +123,7 @@ namespace ArtColoringBook.Coloring
 				// through history for this zone to the last non-pastel fill and replay forward.
 				if (e.after[0].Type == SampleType.PASTEL)
 				{
-					int mark = illustration.GetMapBilder().GetZoneMark((int)e.hit [0].x, (int)e.hit [0].y);
+					int mark = e.index[0];
 
 					List<FillType> ft = new List<FillType>();
 					List<Vector2> vt = new List<Vector2>();
@@ -135,7 +135,7 @@ namespace ArtColoringBook.Coloring
 					for (int i = history.current; i >= 0; i--)
 					{
 						HistoryEvent ev = history.log[i];
-						int evMark = illustration.GetMapBilder ().GetZoneMark ((int)ev.hit [0].x, (int)ev.hit [0].y);
+						int evMark = ev.index[0];
 						if (evMark == mark)
 						{
 							if (ev.after[0].Type != SampleType.PASTEL)

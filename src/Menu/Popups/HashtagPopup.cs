@@ -47,7 +47,8 @@ namespace ArtColoringBook.Menu.Popups
             // the add callback cannot fire twice.
             if (!Interactable) return;
             if (addCallback != null) addCallback(hashtag);
-
+            cancelCallback = null;
+            addCallback    = null;
             Close();
         }
     }

@@ -39,7 +39,8 @@ namespace UnityEngine.Purchasing
     /// <summary>
     /// A purchase button: placed beside a Button, it buys productId on click. There is no store
     /// here, so a click is refused and raises onPurchaseFailed(product, PurchasingUnavailable).
-    /// A test makes a purchase succeed by calling onPurchaseComplete.Invoke itself.
+    /// A test makes a purchase succeed by calling onPurchaseComplete.Invoke itself. At start
+    /// priceText, when set, shows the product's price from the store (JalleraIAPManager).
     /// </summary>
     public class IAPButton : MonoBehaviour
     {
@@ -54,6 +55,7 @@ namespace UnityEngine.Purchasing
         }
 
         public string productId;
+        public Text priceText;
         public OnPurchaseCompletedEvent onPurchaseComplete = new OnPurchaseCompletedEvent();
         public OnPurchaseFailedEvent onPurchaseFailed = new OnPurchaseFailedEvent();
 
@@ -63,6 +65,10 @@ namespace UnityEngine.Purchasing
             if (button != null)
             {
                 button.onClick.AddListener(PurchaseProduct);
+            }
+            if (priceText != null && JalleraIAPManager.Instance != null)
+            {
+                priceText.text = JalleraIAPManager.Instance.GetPrice(productId);
             }
         }
 
