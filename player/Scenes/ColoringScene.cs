@@ -1,3 +1,4 @@
+using System.Reflection;
 using ArtColoringBook.Coloring;
 using ArtColoringBook.Coloring.Palettes;
 using ArtColoringBook.Utils;
@@ -68,6 +69,7 @@ namespace Player.Scenes
             palettes.bar = Bar(c);
             Button all = Ui.Button("AllPalettesButton", c, 370, -300, 300, 100, "Palettes", palettes.bar.Toogle);
             all.gameObject.AddComponent<Animator>();
+            all.gameObject.AddComponent<AnimatedTrigger>().trigger = "Roll";
             AllPalettesButton hint = all.gameObject.AddComponent<AllPalettesButton>();
             hint.interval = 5f;
             hint.palettesBar = palettes.bar;
@@ -113,17 +115,21 @@ namespace Player.Scenes
 
         /// <summary>
         /// The palette: the labels strip (one label wide, the others beside it) over the racks strip
-        /// (one pack wide, the packs in a row after it); both strips have a collider and a mouse
-        /// retranslator, and the layout groups' padding pages them.
+        /// (one pack wide, the packs in a row after it); both strips have a mouse retranslator, the
+        /// racks their own collider, the labels one as wide as the screen around them; the layout
+        /// groups' padding pages them.
         /// </summary>
         private static Palette Palette(Transform parent, CColoringScene scene, PaletteStock stock)
         {
             GameObject go = Ui.Node("Palette", parent, 0, 0, 0, 0);
 
-            GameObject labels = Ui.Node("PaletteLabels", go.transform, 0, -400, PaletteTemplates.LabelWidth, 80);
+            // The strip's collider spans the visible strip, so the neighbouring labels take taps too.
+            GameObject strip = Ui.Node("PaletteLabelsStrip", go.transform, 0, -400, 1080, 80);
+            strip.AddComponent<BoxCollider2D>();
+            GameObject labels = Ui.Node("PaletteLabels", strip.transform, 0, 0, PaletteTemplates.LabelWidth, 80);
+            strip.AddComponent<ColliderArea>().target = labels;
             labels.AddComponent<HorizontalLayoutGroup>().spacing = 10;
             labels.AddComponent<StackLayout>();
-            labels.AddComponent<BoxCollider2D>();
             labels.AddComponent<MouseEventsRetranslator>();
             labels.AddComponent<Animator>();
 
@@ -212,6 +218,62 @@ namespace Player.Scenes
         protected void Update()
         {
             panel.SetActive(GetComponent<Animator>().GetBool(parameter));
+        }
+    }
+
+    /// <summary>
+    /// What a trigger's animation does, which the Animator stand-in leaves out: it plays once per
+    /// trigger (and says so), taking the trigger.
+    /// </summary>
+    public class AnimatedTrigger : MonoBehaviour
+    {
+        public string trigger;
+
+        protected void Update()
+        {
+            Animator animator = GetComponent<Animator>();
+            if (animator.GetBool(trigger))
+            {
+                animator.ResetTrigger(trigger);
+                Debug.Log(name + ": plays " + trigger);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Unity's BoxCollider2D size, which the engine stand-in leaves out (a collider there takes its
+    /// object's rect): this object's collider spans the area, and its mouse messages go on to the
+    /// target's scripts.
+    /// </summary>
+    public class ColliderArea : MonoBehaviour
+    {
+        public GameObject target;
+
+        protected void OnMouseDown()
+        {
+            Forward("OnMouseDown");
+        }
+
+        protected void OnMouseDrag()
+        {
+            Forward("OnMouseDrag");
+        }
+
+        protected void OnMouseUp()
+        {
+            Forward("OnMouseUp");
+        }
+
+        private void Forward(string message)
+        {
+            foreach (MonoBehaviour script in target.GetComponents<MonoBehaviour>())
+            {
+                MethodInfo method = script.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (method != null)
+                {
+                    method.Invoke(script, null);
+                }
+            }
         }
     }
 

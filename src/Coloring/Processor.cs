@@ -148,7 +148,7 @@ namespace ArtColoringBook.Coloring
 							else
 							{
 								startIndex = i;
-								for (int j = 0; j < ev.hit.Count; j++)
+								for (int j = ev.hit.Count - 1; j >= 0; j--)
 								{
 									ft.Add(ev.after[j]);
 									vt.Add(ev.hit[j]);

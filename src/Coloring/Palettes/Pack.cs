@@ -184,6 +184,15 @@ namespace ArtColoringBook.Coloring.Palettes{
 			if (this.container == null) {
 				return;
 			}
+
+			this.Refresh();
+
+			// The container is as tall as the rows at rest; the last sample is in the lowest row.
+			if (this.samples.Length > 0) {
+				RectTransform rt = (RectTransform) this.container;
+				float bottom = this.GetPosition(this.samples.Length - 1, true).y - this.height / 2;
+				rt.sizeDelta = new Vector2(rt.sizeDelta.x, this.margin - bottom);
+			}
 		}
 		#endregion
 		
@@ -208,7 +217,12 @@ namespace ArtColoringBook.Coloring.Palettes{
 		}
 
 		public override void CorrectPosition () {
-
+			// Places the samples for the shelf's current Ratio.
+			for (int i=0; i<this.samples.Length; i++) {
+				if (this.samples[i] != null) {
+					((RectTransform) this.samples[i].transform).anchoredPosition = this.GetPosition(i);
+				}
+			}
 		}
 
 		private void ProcessSample(Sample s, int index) {

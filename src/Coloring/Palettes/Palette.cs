@@ -69,6 +69,7 @@ namespace ArtColoringBook.Coloring.Palettes
             // are redrawn.
             EvaluateRatio();
 			UpdateShelves();
+            SaveCustomPalettes();
         }
 
         protected override float GetScaleFactor()
