@@ -181,6 +181,7 @@ public class SubsucriptionUI : MonoBehaviour
         Debug.Log("SubsucriptionUI: Open");
 
         closed = false;
+        _success = false;
 
         this.UpdateButtons();
 
