@@ -36,8 +36,6 @@ namespace Player
             Runtime.RegisterScene("AdmobTest", AdmobTestScene.Build);
             Runtime.RegisterScene("Coloring", ColoringScene.Build);
             Runtime.RegisterScene("Share", ShareScene.Build);
-            // Coloring, Share and AdmobTest register here with their builders
-            // (Scenes/ColoringScene.cs, ShareScene.cs, AdmobTestScene.cs).
         }
 
         /// <summary>Loads the first scene and runs the frames that settle it.</summary>

@@ -24,6 +24,22 @@ namespace Player
             return go;
         }
 
+        /// <summary>A scene's root: a 1080x1920 Canvas (tagged when <paramref name="tag"/> is given) with its CanvasScaler, and the scene's main camera.</summary>
+        public static Canvas SceneRoot(string name, string tag)
+        {
+            Camera camera = Scenes.LoginScene.MainCamera();
+            GameObject root = Node(name, null, 0, 0, 1080, 1920);
+            if (tag != null)
+            {
+                root.tag = tag;
+            }
+            Canvas canvas = root.AddComponent<Canvas>();
+            canvas.scaleFactor = Game.ScaleFactor();
+            canvas.worldCamera = camera;
+            root.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1080, 1920);
+            return canvas;
+        }
+
         public static RectTransform Rect(GameObject go)
         {
             return (RectTransform)go.transform;

@@ -8,13 +8,7 @@ namespace Player.Scenes
     {
         public static void Build()
         {
-            Camera camera = LoginScene.MainCamera();
-
-            GameObject root = Ui.Node("AdmobTestScene", null, 0, 0, 1080, 1920);
-            Canvas canvas = root.AddComponent<Canvas>();
-            canvas.scaleFactor = Game.ScaleFactor();
-            canvas.worldCamera = camera;
-            root.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1080, 1920);
+            GameObject root = Ui.SceneRoot("AdmobTestScene", null).gameObject;
             CAdmobTest test = root.AddComponent<CAdmobTest>();
             test.requestButton = Ui.Button("RequestButton", root.transform, 0, 450, 700, 150, "Request", null);
             test.showButton = Ui.Button("ShowButton", root.transform, 0, 150, 700, 150, "Show", null);

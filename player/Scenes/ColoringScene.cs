@@ -17,15 +17,9 @@ namespace Player.Scenes
     {
         public static void Build()
         {
-            Camera camera = LoginScene.MainCamera();
-
-            GameObject root = Ui.Node("ColoringScene", null, 0, 0, 1080, 1920);
-            root.tag = "ColoringScene";
-            Canvas canvas = root.AddComponent<Canvas>();
-            canvas.scaleFactor = Game.ScaleFactor();
-            canvas.worldCamera = camera;
-            CanvasScaler scaler = root.AddComponent<CanvasScaler>();
-            scaler.referenceResolution = new Vector2(1080, 1920);
+            Canvas canvas = Ui.SceneRoot("ColoringScene", "ColoringScene");
+            GameObject root = canvas.gameObject;
+            CanvasScaler scaler = root.GetComponent<CanvasScaler>();
             CColoringScene scene = root.AddComponent<CColoringScene>();
             scene.canvas = canvas;
             scene.canvasScaler = scaler;

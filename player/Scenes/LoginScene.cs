@@ -15,13 +15,7 @@ namespace Player.Scenes
     {
         public static void Build(string serverBase)
         {
-            Camera camera = MainCamera();
-
-            GameObject root = Ui.Node("LoginScene", null, 0, 0, 1080, 1920);
-            Canvas canvas = root.AddComponent<Canvas>();
-            canvas.scaleFactor = Game.ScaleFactor();
-            canvas.worldCamera = camera;
-            root.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1080, 1920);
+            GameObject root = Ui.SceneRoot("LoginScene", null).gameObject;
             CLoginController login = root.AddComponent<CLoginController>();
 
             Ui.Image(Ui.Node("Background", root.transform, 0, 0, 1080, 1920), "login_background", Color.white);

@@ -23,14 +23,8 @@ namespace Player.Scenes
 
         public static void Build()
         {
-            Camera camera = LoginScene.MainCamera();
-
-            GameObject root = Ui.Node("MenuScene", null, 0, 0, 1080, 1920);
-            root.tag = "MenuScene";
-            Canvas canvas = root.AddComponent<Canvas>();
-            canvas.scaleFactor = Game.ScaleFactor();
-            canvas.worldCamera = camera;
-            root.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1080, 1920);
+            Canvas canvas = Ui.SceneRoot("MenuScene", "MenuScene");
+            GameObject root = canvas.gameObject;
             CMenuScene scene = root.AddComponent<CMenuScene>();
             scene.canvas = canvas;
 

@@ -14,15 +14,9 @@ namespace Player.Scenes
     {
         public static void Build()
         {
-            Camera camera = LoginScene.MainCamera();
-
-            GameObject root = Ui.Node("ShareScene", null, 0, 0, 1080, 1920);
-            root.tag = "ShareScene";
-            Canvas canvas = root.AddComponent<Canvas>();
-            canvas.scaleFactor = Game.ScaleFactor();
-            canvas.worldCamera = camera;
-            CanvasScaler scaler = root.AddComponent<CanvasScaler>();
-            scaler.referenceResolution = new Vector2(1080, 1920);
+            Canvas canvas = Ui.SceneRoot("ShareScene", "ShareScene");
+            GameObject root = canvas.gameObject;
+            CanvasScaler scaler = root.GetComponent<CanvasScaler>();
             CShareScene scene = root.AddComponent<CShareScene>();
             scene.canvas = canvas;
             scene.canvasScaler = scaler;

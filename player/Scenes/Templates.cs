@@ -31,8 +31,7 @@ namespace Player.Scenes
             PageDot = DotTemplate().GetComponent<CPageItem>();
         }
 
-        // The coloring scene's prefabs (samples, pastel sample, palette button, palettes) are
-        // added here by the task that builds that scene.
+        // The coloring scene's prefabs are built by PaletteTemplates.
 
         private static GameObject RackTemplate()
         {
