@@ -215,7 +215,7 @@ namespace ArtColoringBook.Tests
             popup.Open();
             Game.Frames(1);
             Commands.Run("click HashtagAddButton");
-            Assert.Equal("#ArtColoringBook", added);
+            Assert.Equal("#ColouringBook", added);
             Assert.False(popup.gameObject.activeSelf);
             popup.Open();
             Commands.Run("click HashtagCloseButton");

@@ -19,14 +19,14 @@ namespace Player.Scenes
             CLoginController login = root.AddComponent<CLoginController>();
 
             Ui.Image(Ui.Node("Background", root.transform, 0, 0, 1080, 1920), "login_background", Color.white);
-            Ui.Text("Title", root.transform, 0, 400, 900, 150, "Art Coloring Book");
+            Ui.Text("Title", root.transform, 0, 400, 900, 150, "Colouring Book");
             login.guestLoginBtn = Ui.Button("GuestButton", root.transform, 0, -300, 700, 150, "Play as guest", login.OnGuestLogin);
             login.fbLoginBtn = Ui.Button("FacebookButton", root.transform, 0, -500, 700, 150, "Log in with Facebook", null);
 
             // The splash covers the buttons while it shows.
             GameObject splash = Ui.Node("Splash", root.transform, 0, 0, 1080, 1920);
             Ui.Image(splash, "splash", Color.white);
-            Ui.Text("SplashTitle", splash.transform, 0, 0, 900, 150, "Art Coloring Book");
+            Ui.Text("SplashTitle", splash.transform, 0, 0, 900, 150, "Colouring Book");
             login.veil = splash.AddComponent<CanvasGroup>();
 
             BuildController(serverBase);

@@ -82,7 +82,7 @@ namespace Player.Scenes
             GameObject go = Ui.Node("HashtagPopup", parent, 0, 0, 900, 600);
             Ui.Image(go, "popup_background", Color.white);
             HashtagPopup popup = go.AddComponent<HashtagPopup>();
-            popup.hashtag = "#ArtColoringBook";
+            popup.hashtag = "#ColouringBook";
             Ui.Text("HashtagText", go.transform, 0, 100, 800, 100, popup.hashtag);
             popup.add = Ui.Button("HashtagAddButton", go.transform, 0, -150, 500, 120, "Add", null);
             popup.closeButton = Ui.Button("HashtagCloseButton", go.transform, 400, 250, 80, 80, "X", null);
