@@ -176,6 +176,7 @@ namespace ArtColoringBook.Tests
             Shows(0, i => Color.white);
             Assert.True(Shot.GetPixel(30, 30).b < 0.99f);
             Assert.Equal(new Vector2(0, 250), ((RectTransform)Page.transform).anchoredPosition);
+            Assert.Equal(new[] { 2 }, Page.GetMapBilder().GetFilling().Keys);
 
             Choose("SOLID", null);
             Assert.False(Spray());
@@ -330,6 +331,22 @@ namespace ArtColoringBook.Tests
             ShowsPattern(1, dots, Color.white, false, true);
             ShowsPattern(3, dots, Red, true, true);
             ShowsPattern(4, Resources.Load<Texture2D>("Patterns/stripes"), new Color(0.5f, 0.5f, 0.5f), false, true);
+        }
+
+        [Fact]
+        public void UndoRedo_OfAPastelTapAndOfAFillOverIt_ShowTheTap()
+        {
+            Open();
+            Choose("PATTERN", "Pastels_1", true);
+            Tap(64, 30);
+            Color[] tapped = Shot.GetPixels();
+            Run("click UndoButton", "click RedoButton");
+            Shows(2, i => tapped[i], 1e-3f);
+
+            Choose("SOLID", null);
+            Tap(64, 30);
+            Run("click UndoButton");
+            Shows(2, i => tapped[i], 1e-3f);
         }
     }
 }

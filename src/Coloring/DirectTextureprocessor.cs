@@ -152,8 +152,11 @@ namespace ArtColoringBook.Coloring {
         }
         public void Fill(FillType fillType, Vector2 hit, Vector2 prevHit) {
             if (!IsReady()) return;
-            // Hit is in texture pixels; its fractional part is dropped to find the zone.
-            Fill(fillType, mapBuilder.GetZoneMark((int)hit.x, (int)hit.y), hit, prevHit);
+            // Hit is in texture pixels; its fractional part is dropped to find the zone. A pastel
+            // stroke stays in the zone where it started, so that zone is the one recorded.
+            PastelImpl pastel = fillType.GetImpl() as PastelImpl;
+            int index = pastel != null && pastel.Index >= 0 ? pastel.Index : mapBuilder.GetZoneMark((int)hit.x, (int)hit.y);
+            Fill(fillType, index, hit, prevHit);
         }
 
         protected void ColorFill(FillType fillType, int index, Vector2 hit, Vector2 prevHit) {

@@ -119,9 +119,10 @@ namespace ArtColoringBook.Coloring
 			Debug.Log("Undo: " + e);
 			if (e != null && e.hit.Count > 0)
 			{
-				// A pastel stroke can't be reversed by one fill, so the zone is rebuilt: step back
-				// through history for this zone to the last non-pastel fill and replay forward.
-				if (e.after[0].Type == SampleType.PASTEL)
+				// A pastel stroke, or a fill over one, can't be reversed by one fill, so the zone is
+				// rebuilt: step back through history for this zone to the last non-pastel fill and
+				// replay forward.
+				if (e.after[0].Type == SampleType.PASTEL || (e.before != null && e.before.Type == SampleType.PASTEL))
 				{
 					int mark = e.index[0];
 
@@ -216,13 +217,13 @@ namespace ArtColoringBook.Coloring
 			HistoryEvent e = history.Do(); 
 			if (e != null)
 			{
-				// One hit replays as a plain fill; several hits are a pastel stroke replayed point
-				// by point.
-				if (e.hit.Count == 1)
+				// One hit replays as a plain fill; a pastel stroke, even of one point, is replayed
+				// point by point.
+				if (e.hit.Count == 1 && (e.after[0] == null || e.after[0].Type != SampleType.PASTEL))
 				{
 					ProcessFillAction(e.after[0] != null ? e.after[0] : new FillType(), ConvertToReal(e.hit[0]), ConvertToReal(e.hit[0]));
 				}
-				else if (e.hit.Count > 1)
+				else if (e.hit.Count > 0)
 				{
 					illustration.GetTarget ().Fill (e.after.ToArray(), e.hit.ToArray(), e.index.ToArray());
 				}
