@@ -107,47 +107,37 @@ namespace UnityEngine
         public Color Evaluate(float time)
         {
             Color c = Color.white;
-            int n = m_ColorKeys.Length;
-            if (n > 0)
+            int a, b;
+            if (m_ColorKeys.Length > 0)
             {
-                if (time <= m_ColorKeys[0].time) c = m_ColorKeys[0].color;
-                else if (time >= m_ColorKeys[n - 1].time) c = m_ColorKeys[n - 1].color;
-                else
-                {
-                    for (int i = 1; i < n; i++)
-                    {
-                        if (time <= m_ColorKeys[i].time)
-                        {
-                            GradientColorKey k0 = m_ColorKeys[i - 1], k1 = m_ColorKeys[i];
-                            float span = k1.time - k0.time;
-                            c = Color.Lerp(k0.color, k1.color, span > 0f ? (time - k0.time) / span : 1f);
-                            break;
-                        }
-                    }
-                }
+                float t = Around(time, m_ColorKeys.Length, i => m_ColorKeys[i].time, out a, out b);
+                c = Color.Lerp(m_ColorKeys[a].color, m_ColorKeys[b].color, t);
             }
-            float alpha = 1f;
-            int m = m_AlphaKeys.Length;
-            if (m > 0)
+            c.a = 1f;
+            if (m_AlphaKeys.Length > 0)
             {
-                if (time <= m_AlphaKeys[0].time) alpha = m_AlphaKeys[0].alpha;
-                else if (time >= m_AlphaKeys[m - 1].time) alpha = m_AlphaKeys[m - 1].alpha;
-                else
-                {
-                    for (int i = 1; i < m; i++)
-                    {
-                        if (time <= m_AlphaKeys[i].time)
-                        {
-                            GradientAlphaKey k0 = m_AlphaKeys[i - 1], k1 = m_AlphaKeys[i];
-                            float span = k1.time - k0.time;
-                            alpha = Mathf.Lerp(k0.alpha, k1.alpha, span > 0f ? (time - k0.time) / span : 1f);
-                            break;
-                        }
-                    }
-                }
+                float t = Around(time, m_AlphaKeys.Length, i => m_AlphaKeys[i].time, out a, out b);
+                c.a = Mathf.Lerp(m_AlphaKeys[a].alpha, m_AlphaKeys[b].alpha, t);
             }
-            c.a = alpha;
             return c;
+        }
+
+        /// <summary>
+        /// The keys a and b around <paramref name="time"/> among <paramref name="n"/> sorted key
+        /// times (the same key past either end) and the blend from a to b.
+        /// </summary>
+        private static float Around(float time, int n, Func<int, float> at, out int a, out int b)
+        {
+            a = b = 0;
+            if (time <= at(0)) return 0f;
+            a = b = n - 1;
+            if (time >= at(n - 1)) return 0f;
+            for (b = 1; time > at(b); b++)
+            {
+            }
+            a = b - 1;
+            float span = at(b) - at(a);
+            return span > 0f ? (time - at(a)) / span : 1f;
         }
 
         private static GradientColorKey[] Sorted(GradientColorKey[] keys)
