@@ -1,3 +1,4 @@
+using ArtColoringBook.Core;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -38,6 +39,31 @@ namespace Player
             canvas.worldCamera = camera;
             root.AddComponent<CanvasScaler>().referenceResolution = new Vector2(1080, 1920);
             return canvas;
+        }
+
+        /// <summary>
+        /// A scene's root (tagged with its name) holding its <typeparamref name="T"/> controller, the
+        /// canvas, and the full-screen container with its background.
+        /// </summary>
+        public static T Scene<T>(string name, string background) where T : CSceneController
+        {
+            Canvas canvas = SceneRoot(name, name);
+            T scene = canvas.gameObject.AddComponent<T>();
+            scene.canvas = canvas;
+            GameObject container = Node("Container", canvas.transform, 0, 0, 1080, 1920);
+            scene.container = Rect(container);
+            Image(Node("Background", container.transform, 0, 0, 1080, 1920), background, Color.white);
+            return scene;
+        }
+
+        /// <summary>The veil over the whole scene (CSceneManager fades it); transparent, it takes no taps.</summary>
+        public static void Veil(CSceneController scene)
+        {
+            GameObject veil = Node("Veil", scene.transform, 0, 0, 1080, 1920);
+            Image(veil, null, Color.black).raycastTarget = false;
+            scene.veil = veil.AddComponent<CanvasGroup>();
+            scene.veil.alpha = 0f;
+            scene.veil.blocksRaycasts = false;
         }
 
         public static RectTransform Rect(GameObject go)

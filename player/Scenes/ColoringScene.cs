@@ -17,17 +17,9 @@ namespace Player.Scenes
     {
         public static void Build()
         {
-            Canvas canvas = Ui.SceneRoot("ColoringScene", "ColoringScene");
-            GameObject root = canvas.gameObject;
-            CanvasScaler scaler = root.GetComponent<CanvasScaler>();
-            CColoringScene scene = root.AddComponent<CColoringScene>();
-            scene.canvas = canvas;
-            scene.canvasScaler = scaler;
-
-            GameObject container = Ui.Node("Container", root.transform, 0, 0, 1080, 1920);
-            scene.container = Ui.Rect(container);
-            Transform c = container.transform;
-            Ui.Image(Ui.Node("Background", c, 0, 0, 1080, 1920), "coloring_background", Color.white);
+            CColoringScene scene = Ui.Scene<CColoringScene>("ColoringScene", "coloring_background");
+            scene.canvasScaler = scene.GetComponent<CanvasScaler>();
+            Transform c = scene.container;
 
             Processor processor = Ui.Node("Processor", c, 0, 0, 0, 0).AddComponent<Processor>();
             scene.processor = processor;
@@ -81,12 +73,7 @@ namespace Player.Scenes
             scene.loading = loading.AddComponent<Animator>();
             Ui.Text("LoadingText", Panel(loading, "LoadingPanel", 1080, 1920, "Open").transform, 0, 0, 800, 100, "Loading...");
 
-            // The veil covers the scene while it loads; it takes no taps.
-            GameObject veil = Ui.Node("Veil", root.transform, 0, 0, 1080, 1920);
-            Ui.Image(veil, null, Color.black).raycastTarget = false;
-            scene.veil = veil.AddComponent<CanvasGroup>();
-            scene.veil.alpha = 0f;
-            scene.veil.blocksRaycasts = false;
+            Ui.Veil(scene);
         }
 
         /// <summary>

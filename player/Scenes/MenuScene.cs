@@ -23,15 +23,8 @@ namespace Player.Scenes
 
         public static void Build()
         {
-            Canvas canvas = Ui.SceneRoot("MenuScene", "MenuScene");
-            GameObject root = canvas.gameObject;
-            CMenuScene scene = root.AddComponent<CMenuScene>();
-            scene.canvas = canvas;
-
-            GameObject container = Ui.Node("Container", root.transform, 0, 0, 1080, 1920);
-            scene.container = Ui.Rect(container);
-            Transform c = container.transform;
-            Ui.Image(Ui.Node("Background", c, 0, 0, 1080, 1920), "menu_background", Color.white);
+            CMenuScene scene = Ui.Scene<CMenuScene>("MenuScene", "menu_background");
+            Transform c = scene.container;
 
             scene.controlPanel = ControlPanel(c);
             scene.topAds = TopAds(c);
@@ -63,12 +56,7 @@ namespace Player.Scenes
             scene.rateManager = RateManager(c);
             scene.subscription = Subscription(c);
 
-            // The veil covers the scene while it loads (CSceneManager fades it out); it takes no taps.
-            GameObject veil = Ui.Node("Veil", root.transform, 0, 0, 1080, 1920);
-            Ui.Image(veil, null, Color.black).raycastTarget = false;
-            scene.veil = veil.AddComponent<CanvasGroup>();
-            scene.veil.alpha = 0f;
-            scene.veil.blocksRaycasts = false;
+            Ui.Veil(scene);
 
             // The My Works and More Games tabs start hidden (ButtonController shows one at a time).
             myWorksGroup.alpha = 0f;

@@ -14,18 +14,10 @@ namespace Player.Scenes
     {
         public static void Build()
         {
-            Canvas canvas = Ui.SceneRoot("ShareScene", "ShareScene");
-            GameObject root = canvas.gameObject;
-            CanvasScaler scaler = root.GetComponent<CanvasScaler>();
-            CShareScene scene = root.AddComponent<CShareScene>();
-            scene.canvas = canvas;
-            scene.canvasScaler = scaler;
+            CShareScene scene = Ui.Scene<CShareScene>("ShareScene", "share_background");
+            scene.canvasScaler = scene.GetComponent<CanvasScaler>();
             scene.watermark = Watermark();
-
-            GameObject container = Ui.Node("Container", root.transform, 0, 0, 1080, 1920);
-            scene.container = Ui.Rect(container);
-            Transform c = container.transform;
-            Ui.Image(Ui.Node("Background", c, 0, 0, 1080, 1920), "share_background", Color.white);
+            Transform c = scene.container;
 
             GameObject top = Ui.Node("TopBar", c, 0, 880, 1080, 160);
             scene.backBtn = Ui.Button("BackButton", top.transform, -420, 0, 200, 120, "Back", null);
@@ -53,12 +45,7 @@ namespace Player.Scenes
 
             scene.hashtag = HashtagPopup(c);
 
-            // The veil covers the scene when it is the first one loaded (CSceneManager fades it out).
-            GameObject veil = Ui.Node("Veil", root.transform, 0, 0, 1080, 1920);
-            Ui.Image(veil, null, Color.black).raycastTarget = false;
-            scene.veil = veil.AddComponent<CanvasGroup>();
-            scene.veil.alpha = 0f;
-            scene.veil.blocksRaycasts = false;
+            Ui.Veil(scene);
         }
 
         /// <summary>The watermark placeholder: blank, one half-transparent grey, 2:1.</summary>
