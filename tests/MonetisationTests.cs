@@ -177,7 +177,7 @@ namespace ArtColoringBook.Tests
         public void Analytics_OpenImageShareOffersInvite_ReachFirebaseAndFacebook()
         {
             string text = Play.Menu(backend, TestKit.FreshEngine()) + Play.Colour(11) + Play.Go("click ShareButton", "Share");
-            text += Commands.Run("click FacebookButton") + Play.Go("click DoneButton", "Menu");
+            text += Commands.Run("click FacebookButton") + Commands.Run("click HashtagAddButton") + Play.Go("click DoneButton", "Menu");
             foreach (string offer in new[] { "FreeWeekButton", "MonthButton", "YearButton", "RemoveAdsButton" })
             {
                 text += Commands.Run("click PremiumButton") + Commands.Run("click " + offer);

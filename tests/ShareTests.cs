@@ -144,7 +144,7 @@ namespace ArtColoringBook.Tests
         }
 
         [Fact]
-        public void ShareButtons_WithoutProgressTheLineArt_WriteAPng_CopyTheHashtag_NotifyDone()
+        public void ShareButtons_AskTheHashtag_AddCopiesIt_CloseCopiesNone_WriteAPng_NotifyDone()
         {
             string dir = ToShare(false);
             AssertStamped(Play.Png(Path.Combine(dir, "11.png")));
@@ -156,10 +156,12 @@ namespace ArtColoringBook.Tests
                 notifier.ResetTrigger("Done");
                 UniClipboard.SetText("stale");
                 Commands.Run("click " + buttons[i]);
+                Commands.Run("wait 1");
+                Assert.False(notifier.GetBool("Done"));
+                Assert.Contains("clicked Hashtag", Commands.Run(i % 2 == 0 ? "click HashtagAddButton" : "click HashtagCloseButton"));
                 Play.Until(() => notifier.GetBool("Done") && !Scene().loading.GetBool("Open"), "Done after " + buttons[i]);
                 Assert.True(File.Exists(Path.Combine(dir, "Shared", "Share" + (i + 1) + ".png")), buttons[i]);
-                // The scene copies its hashtag field, which nothing sets.
-                Assert.Equal(string.Empty, UniClipboard.GetText());
+                Assert.Equal(i % 2 == 0 ? "#ColouringBook" : string.Empty, UniClipboard.GetText());
             }
         }
 

@@ -70,11 +70,11 @@ namespace ArtColoringBook.Share
             doneBtn.onClick.AddListener(LoadMenu);
             backBtn.onClick.AddListener(LoadColoring);
 
-            fbShareBtn.onClick.AddListener(ShareFB);
-            instaShareBtn.onClick.AddListener(ShareInsta);
-            wuShareBtn.onClick.AddListener(ShareWhatsUp);
+            fbShareBtn.onClick.AddListener(() => AskHashtag(ShareFB));
+            instaShareBtn.onClick.AddListener(() => AskHashtag(ShareInsta));
+            wuShareBtn.onClick.AddListener(() => AskHashtag(ShareWhatsUp));
             downloadBtn.onClick.AddListener(Download);
-            shareBtn.onClick.AddListener(ShareAny);
+            shareBtn.onClick.AddListener(() => AskHashtag(ShareAny));
 
             Vector2 referenceSize = AdMobManager.Instance.GetBannerSize();
             // Ratio of screen height to canvas reference height; a 2160-pixel screen over a 1080
@@ -215,6 +215,16 @@ namespace ArtColoringBook.Share
         public override void OnLoaded()
         {
             CEventCrier.Cry(this, CCryEvents.SceneOpen, GetName());
+        }
+
+        /// <summary>
+        /// Opens the hashtag popup before a share: its Add shares with the popup's hashtag, its
+        /// close shares without one.
+        /// </summary>
+        void AskHashtag(System.Action share)
+        {
+            hashtag.Setup(h => { hg = h; share(); }, () => { hg = string.Empty; share(); });
+            hashtag.Open();
         }
 
         public void ShareAny()
