@@ -185,6 +185,27 @@ namespace ArtColoringBook.Tests
         }
 
         [Fact]
+        public void MyWorks_AfterARestart_ListsASketchStartedOnAPageNotLoaded_AndOpensItWithItsFill()
+        {
+            string dir = OpenMenu();
+            Commands.Run("drag 900 700 200 700 5");
+            Until(() => Shown(Pages()[1]).Length == 3, "the Patterns page");
+            Play.Wait(Play.Press("Preview_14"), "Coloring");
+            Commands.Run("tap 540 1150");
+            Until(() => File.Exists(Path.Combine(dir, "14_progress.png")), "the progress of sketch 14");
+            Color[] coloured = ((Texture2D)Get<RawImage>("Target").texture).GetPixels();
+
+            Boot(dir);
+            Until(() => Runtime.Find("Racks") != null && Pages().Length > 0 && Shown(Pages()[0]).Length == 9, "the first page after the restart");
+            Assert.Null(CController.Instance.User.GetLibrary().categories[1].images);
+            Commands.Run("click Tab_MyWorks");
+            Until(() => Shown(Runtime.Find("MyWorksContent").transform).SequenceEqual(new[] { 14 }), "sketch 14 in My Works");
+            Play.Wait(Play.Press("Preview_14"), "Coloring");
+            Assert.Equal(14, CController.Instance.User.GetSelected());
+            Assert.Equal(coloured, ((Texture2D)Get<RawImage>("Target").texture).GetPixels());
+        }
+
+        [Fact]
         public void TopAds_SlideToTheNextAd_AndATapOpensItsUrl()
         {
             OpenMenu();

@@ -29,8 +29,8 @@ namespace ArtColoringBook.Menu
         }
 
         /// <summary>
-        /// Takes the user's library, else the server's categories (saved as the backup), else the
-        /// backup; then builds and shows the categories and wires the panel.
+        /// Takes the user's library, else the server's categories with the backup's opened sketches
+        /// (saved as the new backup), else the backup; then builds and shows the categories and wires the panel.
         /// </summary>
         public override IEnumerator OnLoading()
         {
@@ -83,20 +83,18 @@ namespace ArtColoringBook.Menu
         {
             ServerBehavoir server = CController.Instance.server;
             Courier courier = CController.Instance.courier;
-            Library library = null;
+            yield return StartCoroutine(courier.LoadingLibraryBackup());
+            Library library = courier.RetrieveLibrary();
 
             yield return StartCoroutine(server.RequestingCategories());
             CategoriesResponse response = server.RetrieveCategoriesResponse();
             if (response != null && response.results != null && response.results.Length > 0)
             {
+                Library backup = library;
                 library = new Library();
                 library.categories = response.results;
+                library.opened = backup == null ? null : backup.opened;
                 yield return StartCoroutine(courier.Saving(library));
-            }
-            else
-            {
-                yield return StartCoroutine(courier.LoadingLibraryBackup());
-                library = courier.RetrieveLibrary();
             }
 
             CController.Instance.User.SetLibrary(library);
@@ -138,8 +136,9 @@ namespace ArtColoringBook.Menu
         }
 
         /// <summary>
-        /// Selects the sketch, tells the server it was viewed and loads the coloring scene; only
-        /// the first call counts.
+        /// Selects the sketch, keeps it among the library's opened ones (saving the backup when it
+        /// is new there), tells the server it was viewed and loads the coloring scene; only the
+        /// first call counts.
         /// </summary>
         protected void OpenImage(Sketch sketch)
         {
@@ -150,6 +149,12 @@ namespace ArtColoringBook.Menu
             loadingImage = true;
 
             CController.Instance.User.SetSelected(sketch.id);
+            Library library = CController.Instance.User.GetLibrary();
+            if (library.AddOpened(sketch))
+            {
+                Courier courier = CController.Instance.courier;
+                courier.StartCoroutine(courier.Saving(library));
+            }
             ServerBehavoir server = CController.Instance.server;
             server.StartCoroutine(server.SendViewed(sketch.id));
             CController.Instance.sceneManager.LoadColoring();

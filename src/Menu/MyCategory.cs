@@ -16,30 +16,39 @@ namespace ArtColoringBook.Menu
         protected Vector2 pressPosition;
 
         /// <summary>
-        /// Adds every started sketch of the library not shown yet, then loads their previews.
+        /// Adds every started sketch of the library's pages and of the sketches opened in earlier
+        /// runs that is not shown yet, then loads their previews.
         /// </summary>
         public override void OnActive()
         {
             Library library = CController.Instance.User.GetLibrary();
-            Courier courier = CController.Instance.courier;
             if (library != null && library.categories != null)
             {
                 foreach (Model.Category category in library.categories)
                 {
-                    if (category == null || category.images == null)
+                    if (category != null)
                     {
-                        continue;
-                    }
-                    foreach (Sketch sketch in category.images)
-                    {
-                        if (courier.IsStarted(sketch) && !Contains(sketch))
-                        {
-                            Add(sketch);
-                        }
+                        AddStarted(category.images);
                     }
                 }
+                AddStarted(library.opened);
             }
             base.OnActive();
+        }
+
+        private void AddStarted(Sketch[] sketches)
+        {
+            if (sketches == null)
+            {
+                return;
+            }
+            foreach (Sketch sketch in sketches)
+            {
+                if (CController.Instance.courier.IsStarted(sketch) && !Contains(sketch))
+                {
+                    Add(sketch);
+                }
+            }
         }
 
         /// <summary>

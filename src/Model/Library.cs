@@ -26,30 +26,48 @@ namespace ArtColoringBook.Model
         private Texture2D shared;
 
         /// <summary>
-        /// The first sketch with the id in any category, or null.
+        /// The sketches opened so far, kept in the backup so that they are found before their
+        /// pages load again.
+        /// </summary>
+        public Sketch[] opened;
+
+        /// <summary>
+        /// The first sketch with the id in any category, else among the opened ones, or null.
         /// </summary>
         public Sketch GetSketch(int id)
         {
-            if (categories == null)
+            if (categories != null)
             {
-                return null;
-            }
-
-            foreach (Category category in categories)
-            {
-                if (category == null || category.images == null)
+                foreach (Category category in categories)
                 {
-                    continue;
-                }
-                foreach (Sketch sketch in category.images)
-                {
-                    if (sketch != null && sketch.id == id)
+                    Sketch sketch = category == null ? null : Find(category.images, id);
+                    if (sketch != null)
                     {
                         return sketch;
                     }
                 }
             }
-            return null;
+            return Find(opened, id);
+        }
+
+        /// <summary>
+        /// Keeps the sketch among the opened ones; false when one with its id is there already.
+        /// </summary>
+        public bool AddOpened(Sketch sketch)
+        {
+            if (Find(opened, sketch.id) != null)
+            {
+                return false;
+            }
+            List<Sketch> list = new List<Sketch>(opened ?? new Sketch[0]);
+            list.Add(sketch);
+            opened = list.ToArray();
+            return true;
+        }
+
+        private static Sketch Find(Sketch[] sketches, int id)
+        {
+            return sketches == null ? null : Array.Find(sketches, s => s != null && s.id == id);
         }
 
         /// <summary>
