@@ -104,7 +104,8 @@ namespace ArtColoringBook.Tests
             Open();
             Palette palette = Get<Palette>("Palette");
 
-            Run("drag 900 360 200 360 5", "tapon Soft_2");
+            // Basic_3, chosen again after Soft_2, is highlighted again.
+            Run("tapon Basic_3", "wait 0.3", "drag 900 360 200 360 5", "tapon Soft_2");
             Assert.Equal("Soft_2", palette.Sample.name);
 
             // Basic's label is left of Soft's.
@@ -123,6 +124,12 @@ namespace ArtColoringBook.Tests
             Load("PATTERN");
             Run("tapon Patterns_2", Fill, "drag 900 360 200 360 5", "tapon Pastels_1", Fill);
             Assert.Equal(4, Samples("Pack_Recent").Length);
+
+            // Back on the palette shown first, Recent shows the saved list, not its stale samples.
+            Load("SOLID");
+            Type[] kinds = { typeof(SampleTexture), typeof(SampleGradient), typeof(SampleColor), typeof(SampleColor) };
+            Assert.Equal(kinds, Samples("Pack_Recent").Select(x => x.GetType()));
+            TestKit.SameColor(Rgb(0xFDD835), ((SampleColor)Samples("Pack_Recent")[2]).color);
 
             Open(dir);
             Sample[] recent = Samples("Pack_Recent");
@@ -154,6 +161,7 @@ namespace ArtColoringBook.Tests
             Run("click ApplyColorButton");
             Assert.Equal(1f, ((SampleColor)Samples("Pack_Custom1")[1]).color.a);
             TestKit.SameColor(green, Get<PaletteLabel>("Label_Custom1").background.color);
+            Run("drag 900 360 200 360 5", "wait 0.3", "tapon Custom2_Picker", "pick 0 0 255", "click ApplyColorButton");
 
             Open(dir);
             Load("CUSTOM");
@@ -168,6 +176,13 @@ namespace ArtColoringBook.Tests
             Assert.Equal(new[] { string.Join(" ", 1f, 0.5f, 0f) }, CController.Instance.GetCustomPalettes().palettes[0].colors);
             Run("tap 900 250");
             Assert.False(samples[1].IsRemoving());
+
+            // With Custom1's last colour removed, Custom2's blue comes back in Custom2.
+            Run("wait 0.3", "drag 540 300 540 300 40", "click Sample_Remove#0");
+            Open(dir);
+            Load("CUSTOM");
+            Assert.Single(Samples("Pack_Custom1"));
+            TestKit.SameColor(Rgb(0x0000FF), ((SampleColor)Samples("Pack_Custom2")[0]).color);
         }
 
         [Fact]

@@ -152,6 +152,8 @@ namespace ArtColoringBook.Coloring.Palettes{
 				
 				((Sample) this.samples[i]).Unselect();
 			}
+			// Forgets the selection too, so choosing the same sample again selects it.
+			this.selected = null;
 		}
 		
 		protected void Prepare() {

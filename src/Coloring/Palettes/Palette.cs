@@ -282,8 +282,10 @@ namespace ArtColoringBook.Coloring.Palettes
 			Pack recentPack = (Pack)instance.shelfs[instance.shelfs.Length - 1];
             JSON.CustomPalette jsonPalette = CController.Instance.data.RecentPalette;
 
-			// Starts at the pack's current length so samples already shown are not added again.
-			for (int i = recentPack.samples.Length; i < jsonPalette.samples.Length; ++i)
+			// The shown samples are replaced by the saved list, which may have changed while
+			// another palette was shown.
+			recentPack.SetLimit(0);
+			for (int i = 0; i < jsonPalette.samples.Length; ++i)
 			{
                 LoadRecent(jsonPalette.samples[i], recentPack, false);
 			}
@@ -445,9 +447,8 @@ namespace ArtColoringBook.Coloring.Palettes
 			{
                 Pack pack = (Pack)instance.shelfs[i];
 
-                // Packs with only the picker sample are not saved.
-                if (pack.samples.Length <= 1) continue;
-
+                // A pack with only the picker sample is saved empty, so each pack keeps its place
+                // when LoadCustomPalettes puts them back by position.
                 JSON.CustomPalette jsonPalette = new JSON.CustomPalette();
                 // One slot fewer than samples; the last sample is taken to be the picker and
                 // skipped.
