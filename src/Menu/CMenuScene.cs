@@ -30,7 +30,8 @@ namespace ArtColoringBook.Menu
 
         /// <summary>
         /// Takes the user's library, else the server's categories with the backup's opened sketches
-        /// (saved as the new backup), else the backup; then builds and shows the categories and wires the panel.
+        /// (saved as the new backup), else the backup; then builds and shows the categories and
+        /// wires the panel.
         /// </summary>
         public override IEnumerator OnLoading()
         {
