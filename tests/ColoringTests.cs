@@ -106,7 +106,7 @@ namespace ArtColoringBook.Tests
         /// <summary>Sketch 11's view count; asking adds one.</summary>
         private int Views() => int.Parse(new string(new HttpClient().GetStringAsync(backend.Base + "/api/resources/image/view/11/").Result.Where(char.IsDigit).ToArray()));
 
-        /// <summary>Fills the zone with the pattern; it must show the swatch SampleTexture draws, transposed (TextureFill passes row, column).</summary>
+        /// <summary>Fills the zone with the pattern; it must show the swatch SampleTexture draws, tiled in x and y.</summary>
         private static void ShowsPattern(int zone, Texture2D pattern, Color tint, bool black, bool fill)
         {
             SampleTexture sample = new GameObject("Swatch").AddComponent<SampleTexture>();
@@ -117,7 +117,7 @@ namespace ArtColoringBook.Tests
             int first = Zone(zone)[0];
             Vector2 at = new Vector2(first % 128, first / 128);
             if (fill) Page.GetTarget().Fill(new FillType(sample), at, at);
-            Shows(zone, i => ((Texture2D)sample.main.texture).GetPixel(i / 128 % 16, i % 128 % 16));
+            Shows(zone, i => ((Texture2D)sample.main.texture).GetPixel(i % 128 % 16, i / 128 % 16));
         }
 
         /// <summary>Pastel: a quarter of the brush at distance 0, fading to none at the radius, 70.</summary>
@@ -177,6 +177,13 @@ namespace ArtColoringBook.Tests
             Assert.True(Shot.GetPixel(30, 30).b < 0.99f);
             Assert.Equal(new Vector2(0, 250), ((RectTransform)Page.transform).anchoredPosition);
             Assert.Equal(new[] { 2 }, Page.GetMapBilder().GetFilling().Keys);
+
+            // A one-frame stroke leaves its point queued; the next stroke does not start from it.
+            var from = new System.Collections.Generic.List<Vector2>();
+            Page.OnColorRequest += (page, hit, hitFrom, pressure) => from.Add(hitFrom);
+            Run("drag " + At(40, 30) + " " + At(90, 30) + " 1", "wait 0.5");
+            Drag(56, 60, 72, 60);
+            Assert.True(from.Count > 0 && from.All(f => f.y > 400), string.Join(" ", from));
 
             Choose("SOLID", null);
             Assert.False(Spray());
@@ -321,6 +328,12 @@ namespace ArtColoringBook.Tests
             Color[] segment = Shot.GetPixels();
             Page.GetTarget().Fill(new[] { new FillType(sample) }, new[] { new Vector2(468.75f, 312.5f) }, new[] { 2 });
             Shows(2, i => Blend(segment[i], brush, Vector2.Distance(xy(i), new Vector2(60, 40))));
+
+            // Five points are drawn in batches of three; the second batch starts at the first's last point.
+            Page.GetTarget().Clear();
+            float[] x = { 25, 30, 35, 95, 100 };
+            Page.GetTarget().Fill(x.Select(p => new FillType(sample)).ToArray(), x.Select(p => new Vector2(p, 30) * 7.8125f).ToArray(), new[] { 2, 2, 2, 2, 2 });
+            Shows(2, i => Enumerable.Range(0, 4).Aggregate(Color.white, (c, s) => Blend(c, brush, Vector2.Distance(xy(i), new Vector2(Mathf.Clamp(i % 128, x[s], x[s + 1]), 30)))));
         }
 
         [Fact]

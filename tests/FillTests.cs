@@ -214,11 +214,11 @@ namespace ArtColoringBook.Tests
             for (int x = 0; x < 4; x++)
             {
                 TestKit.SameColor(Color.white, pixels[x]);
-                // The processor passes the row as the pattern's x and the column as its y:
-                // the top row (y = 1) reads pattern pixels (1, x % 2), green and black.
-                TestKit.SameColor(pattern.GetPixel(1 % 2, x % 2), pixels[4 + x]);
+                // The pattern tiles in x and y: the top row (y = 1) reads pattern pixels
+                // (x % 2, 1), blue and black.
+                TestKit.SameColor(pattern.GetPixel(x % 2, 1), pixels[4 + x]);
             }
-            TestKit.SameColor(Green, pixels[4]);
+            TestKit.SameColor(Blue, pixels[4]);
             TestKit.SameColor(Color.black, pixels[5]);
         }
 

@@ -55,6 +55,9 @@ namespace ArtColoringBook.Tests
             Assert.True(builder.IsBorder(5, 0));
             Assert.True(builder.IsBorder(0, 3));
             Assert.True(builder.IsBorder(0, 2));
+            // Just off the right and left edges, not the pixel of the next or last row.
+            Assert.True(builder.IsBorder(4, 0));
+            Assert.True(builder.IsBorder(-1, 1));
         }
 
         [Fact]

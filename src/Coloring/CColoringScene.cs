@@ -146,12 +146,15 @@ namespace ArtColoringBook.Coloring {
 
 		public void LoadShare() {
 			if (CController.Instance != null && CController.Instance.sceneManager != null) {
+				// The same guard as leaving to the menu: one leave request until a scene loads.
+				if (loadingMenu) return;
+				loadingMenu = true;
+
 				StartCoroutine(LoadingShare());
 			}
 		}
 		/// <summary>
-		/// Unlike leaving to the menu there is no double-tap guard here and only progress is saved,
-		/// not the preview.
+		/// Unlike leaving to the menu only progress is saved, not the preview.
 		/// </summary>
 		protected IEnumerator LoadingShare() {
 			processor.StopAllCoroutines();

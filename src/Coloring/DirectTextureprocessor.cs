@@ -16,6 +16,10 @@ namespace ArtColoringBook.Coloring {
         private FillType fillType;
         private float prevTime = 0;
         private bool pending = false;
+        /// <summary>
+        /// The queue holds only the last point of the batch drawn before, which starts the next one.
+        /// </summary>
+        private bool carried = false;
 
         public bool IsReady() {
             return _ready;
@@ -191,11 +195,11 @@ namespace ArtColoringBook.Coloring {
             for (int i = 0; i < colors.Length; i++) {
                 if (mapBuilder.map.map[i] == index) {
                     // Storage is row-major with row 0 at the bottom; e.g. width 100 and i 250 give
-                    // row 2, col 50. Row is passed as the first argument.
+                    // row 2, col 50. The column is x, the first argument.
                     int row = i / width;
                     int col = i - (row * width);
 
-                    colors[i] = fillType.Evaluate(row, col);
+                    colors[i] = fillType.Evaluate(col, row);
                 }
             }
         }
@@ -212,9 +216,14 @@ namespace ArtColoringBook.Coloring {
 
             queue.Enqueue(hit);
 
-            // Drawing starts on the third point; Release then drops the queue, so each batch
-            // after that begins without the last point of the previous one.
-            if (queue.Count > 2) Release();
+            // Drawing starts on the third point; the last point of a batch then starts the next
+            // one, so the stroke has no gap between batches.
+            if (queue.Count > 2) {
+                Release();
+                queue = new Queue<Vector2>();
+                queue.Enqueue(hit);
+                carried = true;
+            }
         }
 
         public void Release() {
@@ -226,9 +235,9 @@ namespace ArtColoringBook.Coloring {
             PastelImpl impl = (PastelImpl) fillType.GetImpl();
 
             // A single buffered point is stamped with the brush texture instead of drawn as a
-            // segment.
+            // segment, unless it was carried over and is drawn already.
             if (queue.Count == 1) {
-                PastelDraw(impl, queue.Dequeue());
+                if (!carried) PastelDraw(impl, queue.Dequeue());
             }
             else {
                 // PolyLine
@@ -274,6 +283,7 @@ namespace ArtColoringBook.Coloring {
             GetTexture().SetPixels(colors);
             GetTexture().Apply();
             queue = null;
+            carried = false;
 
             Debug.Log("Released: " + Mathf.RoundToInt((Time.realtimeSinceStartup - time) * 100) / 100f);
         }

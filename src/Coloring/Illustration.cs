@@ -9,8 +9,8 @@ using ArtColoringBook.JSON;
 namespace ArtColoringBook.Coloring
 {
 	/// <summary>
-	/// Page view that turns mouse/touch input into pan, pinch zoom and colour requests in map pixel
-	/// coordinates; Load must run before any input, since it creates the hit queue.
+	/// Page view that turns mouse/touch input into pan, pinch zoom and colour requests in the page's
+	/// rect units; Load must run before any input, since it creates the hit queue.
 	/// </summary>
 	public class Illustration : MonoBehaviour
 	{
@@ -180,6 +180,8 @@ namespace ArtColoringBook.Coloring
 			mouseDown = true;
 			moved = false;
 			scaled = false;
+			// A point the last stroke left queued is dropped, so the new stroke does not start from it.
+			hits.Clear();
 
 			prevPos = Input.mousePosition;
 
@@ -268,9 +270,9 @@ namespace ArtColoringBook.Coloring
 				// grows; at scale 2, 100 pixels of spread adds about 0.2.
 				scale = scale + ((d - prevD) / (1024f / scale));
 
-				// Position is stored as a fraction of scaled size and reapplied after clamping,
-				// keeping the same point of the picture under the anchor.
-				Vector2 da = new Vector2 (tr.anchoredPosition.x/(tr.rect.width*scale), tr.anchoredPosition.y/(tr.rect.height*scale));
+				// Position is stored as a fraction of the size at the old scale and reapplied at the
+				// new one, keeping the same point of the picture under the anchor.
+				Vector2 da = new Vector2 (tr.anchoredPosition.x/(tr.rect.width*tr.localScale.x), tr.anchoredPosition.y/(tr.rect.height*tr.localScale.x));
 
 				scale = FixScale (scale);
 				tr.localScale = new Vector3(scale, scale, 1);
@@ -400,8 +402,8 @@ namespace ArtColoringBook.Coloring
 		}
 
 		/// <summary>
-		/// Result is in pixels from the bottom-left of the reference image, rounded, matching map
-		/// x/y indexing.
+		/// Result is in the reference's rect units from its bottom-left, rounded; Processor scales
+		/// it to texture pixels.
 		/// </summary>
 		private Vector2 GetImgClickedPos(RectTransform imgRect, Vector2 clickPos) { //clickPos: screen position. (the position that you click in screen)
 			Vector2 retPos;

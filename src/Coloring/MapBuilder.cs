@@ -90,9 +90,9 @@ namespace ArtColoringBook.Coloring
 		}
 
 		public bool IsBorder(int x, int y) {
-			// Uses > instead of >=, so x == width is not caught here; the index check below covers
-			// only indices past the array end.
-			if (x > map.width || y > map.height) {
+			// A point off the map is a border; the index check below covers only indices past the
+			// array end.
+			if (x < 0 || x > map.width - 1 || y < 0 || y > map.height - 1) {
 				return true;
 			}
 

@@ -301,6 +301,9 @@ namespace ArtColoringBook.Coloring
 		protected void SaveProgress(bool share)
 		{
 			StartCoroutine(SavingProgress());
+			// A save for sharing also builds the picture that the share scene shows.
+			if (share)
+				StartCoroutine(SavingPreview(true));
 		}
 
 		public IEnumerator SavingProgress()
@@ -325,14 +328,14 @@ namespace ArtColoringBook.Coloring
 			float rfRatio = (float)reference.width / (float)target.width;
 			for (int i = 0; i < tgt.Length; i++)
 			{
-				if (rfr.Length > i)
+				int col = Mathf.FloorToInt((float)i / (float)target.width);
+				int row = i - col * target.width;
+				i = row + col * target.width;
+				int recol = Mathf.RoundToInt(col * rfRatio);
+				int rerow = Mathf.RoundToInt(row * rfRatio);
+				int repos = rerow + recol * reference.width;
+				if (rfr.Length > repos)
 				{
-					int col = Mathf.FloorToInt((float)i / (float)target.width);
-					int row = i - col * target.width;
-					i = row + col * target.width;
-					int recol = Mathf.RoundToInt(col * rfRatio);
-					int rerow = Mathf.RoundToInt(row * rfRatio);
-					int repos = rerow + recol * reference.width;
 					// Overlays the reference by its alpha: opaque line pixels win, transparent
 					// ones show the fill.
 					float al = rfr[repos].a;

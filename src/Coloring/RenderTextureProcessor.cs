@@ -57,11 +57,10 @@ namespace ArtColoringBook.Coloring {
                 // Each zone mark is encoded once and reused, so every pixel of a zone gets exactly
                 // the same reference color.
                 if (!dict.ContainsKey(v)) {
-                    // Splits a zone mark into three channels for the _Ref texture. Note r1 keeps
-                    // the hundreds and up, not just two digits: for v = 120345, r0 = 12, r1 =
-                    // 1203, r2 = 120345 - 120000 - 120300 = -120255.
+                    // Splits a zone mark into three channels of two digits each for the _Ref
+                    // texture: for v = 120345, r0 = 12, r1 = 3, r2 = 45.
                     float r0 = Mathf.FloorToInt(v / 10000.0f);
-                    float r1 = Mathf.FloorToInt(v / 100.0f);
+                    float r1 = Mathf.FloorToInt((v - r0 * 10000) / 100.0f);
                     float r2 = v - r0 * 10000 - r1 * 100;
                     tc[i] = new Color(r2 / 100f, r1 / 100f, r0 / 100f);
                     dict.Add(v, tc[i]);
@@ -112,6 +111,12 @@ namespace ArtColoringBook.Coloring {
         public void Fill(FillType fillType, int index, Vector2 hit, Vector2 prevHit) {
             if (!IsReady())
                 return;
+            // Pixels a stroke drew since the last read-back are taken first, so this fill does
+            // not upload stale colors over them.
+            if (colorsPending) {
+                colors = GetTexture().GetPixels();
+                colorsPending = false;
+            }
             // A default fill resets the zone in the map builder; pastel strokes are not recorded
             // there, only in pixels.
             if (fillType.IsEqual(FillType.Default)) {
@@ -137,7 +142,13 @@ namespace ArtColoringBook.Coloring {
             if (!IsReady())
                 return;
             prevTime = Time.realtimeSinceStartup;
+            // History keeps hits in the parent's rect units; strokes are drawn in texture pixels.
+            Rect rect = ((RectTransform) parent.transform).rect;
+            for (int i = 0; i < hits.Length; i++) {
+                hits[i] = new Vector2(hits[i].x / rect.width * GetWidth(), hits[i].y / rect.height * GetHeight());
+            }
             PastelFill(fillTypes, hits);
+            colorsPending = true;
         }
 
         public void Fill(FillType fillType, Vector2 hit, Vector2 prevHit) {
@@ -172,10 +183,10 @@ namespace ArtColoringBook.Coloring {
             int w = texture.width;
             for (int i = 0; i < colors.Length; i++) {
                 if (mapBuilder.map.map[i] == index) {
-                    // Row-major split: x is the row, y the column. With w = 512, i = 1030 gives x
-                    // = 2, y = 6.
-                    int x = i / w;
-                    int y = i - x * w;
+                    // Row-major split: y is the row, x the column. With w = 512, i = 1030 gives y
+                    // = 2, x = 6.
+                    int y = i / w;
+                    int x = i - y * w;
                     colors[i] = fillType.Evaluate(x, y);
                 }
             }
@@ -223,7 +234,7 @@ namespace ArtColoringBook.Coloring {
             if (fillTypes.Length < 2) {
                 if (fillTypes.Length < 1)
                     return;
-                PastelFill(fillTypes[0], hits[0], Vector2.zero);
+                PastelFill(fillTypes[0], hits[0], new Vector2(-1, -1));
                 return;
             }
             bool isStart = true;
@@ -232,9 +243,10 @@ namespace ArtColoringBook.Coloring {
             for (int i = 0; i < hits.Length; i++) {
                 FillType fillType = fillTypes[i];
                 if (i == 0) {
-                    // The first blit seeds the working render texture with the current picture and
-                    // sets the reference zone from the first hit.
-                    Graphics.Blit(GetTexture(), renderTexture, GetMaterial(fillType, hits[i], Vector2.zero, hits[i], mapBuilder.GetZoneMark((int) hits[i].x, (int) hits[i].y)));
+                    // The first blit seeds the working render texture with the current picture,
+                    // draws the first hit alone and sets the reference zone from it.
+                    Graphics.Blit(GetTexture(), renderTexture, GetMaterial(fillType, hits[i], new Vector2(-1, -1), hits[i], mapBuilder.GetZoneMark((int) hits[i].x, (int) hits[i].y)));
+                    isStart = false;
                     continue;
                 } else if (fillType == null) {
                     isStart = true;
@@ -252,7 +264,7 @@ namespace ArtColoringBook.Coloring {
                         // Each segment is drawn on top of the previous result, so the render
                         // textures are chained and only the newest is kept.
                         Graphics.Blit(renderTexture, renderTexture1, material);
-                        renderTexture.Release();
+                        RenderTexture.ReleaseTemporary(renderTexture);
                         renderTexture = renderTexture1;
                     }
                 }
@@ -263,7 +275,7 @@ namespace ArtColoringBook.Coloring {
             texture.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
             texture.Apply();
             RenderTexture.active = null;
-            renderTexture.Release();
+            RenderTexture.ReleaseTemporary(renderTexture);
         }
 
         protected void PastelFill(FillType fillType, Vector2 hit, Vector2 prevHit) {
@@ -301,7 +313,7 @@ namespace ArtColoringBook.Coloring {
             texture.ReadPixels(new Rect(0, 0, temporary.width, temporary.height), 0, 0);
             texture.Apply();
             RenderTexture.active = null;
-            temporary.Release();
+            RenderTexture.ReleaseTemporary(temporary);
         }
 
         public void UpdateImage() {

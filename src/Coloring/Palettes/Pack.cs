@@ -54,12 +54,14 @@ namespace ArtColoringBook.Coloring.Palettes{
 			}
 
 			// Moves SamplePicked items to the end; removing at i shifts the next item into i,
-			// which is then skipped.
-			for (int i=0; i<items.Count; i++) {
+			// which is then looked at again, and the moved ones are not looked at twice.
+			for (int i=0, n=items.Count; i<n; i++) {
 				if (items[i] is SamplePicked) {
 					MonoBehaviour clone = items[i];
 					items.RemoveAt(i);
 					items.Add(clone);
+					i--;
+					n--;
 				}
 			}
 
@@ -248,7 +250,8 @@ namespace ArtColoringBook.Coloring.Palettes{
 			rt.localScale = new Vector3(1, 1, 1);
 
 			rt.anchoredPosition = GetPosition(index);
-			// Refresh calls this again, adding OnSelected to the same sample a second time.
+			// Refresh calls this again, so the handler is taken off before it is added.
+			s.OnSelected -= OnSelected;
 			s.OnSelected += OnSelected;
 		}
 
