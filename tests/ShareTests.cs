@@ -265,10 +265,13 @@ namespace ArtColoringBook.Tests
             TestKit.FreshEngine();
             CShareScene scene = new GameObject("Share").AddComponent<CShareScene>();
             scene.image = new GameObject("Picture").AddComponent<RawImage>();
-            scene.image.rectTransform.sizeDelta = new Vector2(900, 900);
+            // A frame that is not square, and the image set twice: the height follows the width.
+            scene.image.rectTransform.sizeDelta = new Vector2(900, 600);
             Texture2D wide = new Texture2D(400, 200);
+            MethodInfo setImage = typeof(CShareScene).GetMethod("SetImage", BindingFlags.NonPublic | BindingFlags.Instance);
 
-            typeof(CShareScene).GetMethod("SetImage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scene, new object[] { wide });
+            setImage.Invoke(scene, new object[] { wide });
+            setImage.Invoke(scene, new object[] { wide });
 
             Assert.Same(wide, scene.image.texture);
             Assert.Equal(new Vector2(900, 450), scene.image.rectTransform.sizeDelta);

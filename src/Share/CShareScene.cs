@@ -147,15 +147,15 @@ namespace ArtColoringBook.Share
         }
 
         /// <summary>
-        /// Keeps the current width and sets height to width-based aspect: a 1000x500 texture halves
-        /// the height.
+        /// Keeps the current width and sets height to width-based aspect: a 1000x500 texture gives
+        /// a height of half the width.
         /// </summary>
         protected void SetImage(Texture2D tex)
         {
             image.texture = tex;
             RectTransform rt = (RectTransform)image.transform;
             float heightRatio = (float)tex.width / (float)tex.height;
-            rt.sizeDelta = new Vector2(rt.sizeDelta.x, rt.sizeDelta.y / heightRatio);
+            rt.sizeDelta = new Vector2(rt.sizeDelta.x, rt.sizeDelta.x / heightRatio);
         }
 
 
@@ -203,6 +203,7 @@ namespace ArtColoringBook.Share
                 textY = 0;
             }
             tex.Apply();
+            Destroy(newWmarkRef);
             return tex;
         }
 
