@@ -105,6 +105,32 @@ namespace ArtColoringBook.Tests
         }
 
         [Fact]
+        public void FailedDownloads_GiveNoPreviewNoMap_SaveNothing_ReportTheFailure_AndHoldNoLoad()
+        {
+            string url = "http://127.0.0.1:" + Backend.FreePort() + "/";
+            Sketch sketch = new Sketch { id = 9, previewPath = courier.GetPreviewPath(9), previewUrl = url + "9_preview.png", mapPath = courier.GetMapPath(9), mapUrl = url + "9_map.json" };
+            int failures = 0;
+            Courier.OnConnectionFailed = () => failures++;
+            try
+            {
+                Run(courier.LoadingPreview(sketch));
+                Assert.Null(courier.RetrieveTexture());
+
+                Run(courier.LoadingData(sketch));
+                Assert.Null(courier.RetrieveMapBuilder());
+                Assert.False(File.Exists(courier.GetMapPath(9)), "the failed map was cached");
+                Assert.Equal(2, failures);
+
+                // Waits while another load is busy.
+                Run(courier.LoadingLibraryBackup());
+            }
+            finally
+            {
+                Courier.OnConnectionFailed = null;
+            }
+        }
+
+        [Fact]
         public void LibraryBackup_SavedThenLoaded_GivesTheCategoriesBackOnce()
         {
             Library library = new Library

@@ -66,11 +66,12 @@ namespace ArtColoringBook.Utils.Loading
 
                 yield return www;
 
-                jsonString = www.text;
+                // A failed download gives empty text, which parses to no object, and is not saved.
+                jsonString = string.IsNullOrEmpty(www.error) ? www.text : string.Empty;
 
                 // The download is written to disk on a worker thread while this coroutine waits a
                 // frame at a time, so the main thread is not blocked.
-                if (this.sPath != null)
+                if (this.sPath != null && string.IsNullOrEmpty(www.error))
                 {
                     Saver saver = new Saver(sPath, jsonString);
                     Thread saverThread = new Thread(new ThreadStart(saver.Do));

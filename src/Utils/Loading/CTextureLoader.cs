@@ -44,22 +44,21 @@ namespace ArtColoringBook.Utils.Loading
                 }
                 catch (System.Exception )
                 {
-                    // A failed read leaves the 4x4 texture in place and still ends as ready.
+                    // A failed read gives no texture and still ends as ready.
                     Debug.Log("ACBA: FAILED");
                     isNotWWWImage = true;
+                    texture = null;
                 }
             }
             else
             {
                 float time = Time.realtimeSinceStartup;
-                WWW www;
-                // Retries without limit or delay until a request has no error.
-                do
-                {
-                    www = new WWW(path);
-                    yield return www;
-                } while (!string.IsNullOrEmpty(www.error));
-                www.LoadImageIntoTexture(texture as Texture2D);
+                WWW www = new WWW(path);
+                yield return www;
+                // A failed request gives no texture, which the courier reports as a lost
+                // connection.
+                if (string.IsNullOrEmpty(www.error)) www.LoadImageIntoTexture(texture as Texture2D);
+                else texture = null;
                 Debug.Log("CTexture Loader Load Time " + (Time.realtimeSinceStartup - time));
                 www.Dispose();
                 // Frees assets left unreferenced once the request is disposed.
