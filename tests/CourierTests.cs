@@ -131,6 +131,23 @@ namespace ArtColoringBook.Tests
         }
 
         [Fact]
+        public void ServerReplyThatIsNotJson_GivesNoResponse_AndDoesNotHoldTheNextRequest()
+        {
+            string page = Path.Combine(dir, "error.html");
+            File.WriteAllText(page, "<html><body>502 Bad Gateway</body></html>");
+            ServerBehavoir server = courier.gameObject.AddComponent<ServerBehavoir>();
+            server.categoriesUrl = server.adsUrl = new System.Uri(page).AbsoluteUri;
+
+            Run(server.RequestingCategories());
+            Assert.Null(server.RetrieveCategoriesResponse());
+
+            // Waits while another request is busy.
+            Run(server.RequestingAds());
+            Assert.Null(server.RetrieveAdsResponse());
+            Assert.False(server.busy);
+        }
+
+        [Fact]
         public void LibraryBackup_SavedThenLoaded_GivesTheCategoriesBackOnce()
         {
             Library library = new Library

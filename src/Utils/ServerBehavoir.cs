@@ -72,8 +72,16 @@ namespace ArtColoringBook.Utils
             while (!www.isDone)
                 yield return null;
             string wwwText = www.text;
+            www.Dispose();
             Debug.Log("Request Categories:" + wwwText);
-            res = JsonUtility.FromJson<CategoriesResponse>(wwwText);
+            try
+            {
+                res = JsonUtility.FromJson<CategoriesResponse>(wwwText);
+            }
+            catch (ArgumentException)
+            {
+                // Text that is not JSON, such as an error page, gives no response.
+            }
             categoriesResponse = res;
 
             Release();
@@ -95,8 +103,10 @@ namespace ArtColoringBook.Utils
             while (!www.isDone)
                 yield return null;
             string wwwText = www.text;
+            www.Dispose();
             res = JsonUtility.FromJson<ViewResponse>(wwwText);
-            Debug.Log("View accepted. Result views: " + res.views);
+            if (res != null)
+                Debug.Log("View accepted. Result views: " + res.views);
 
         }
 
@@ -157,8 +167,16 @@ namespace ArtColoringBook.Utils
             while (!www.isDone)
                 yield return null;
             string wwwText = www.text;
+            www.Dispose();
             Debug.Log("RequestingCategory: " + wwwText);
-            res = JsonUtility.FromJson<CategoriesIdResponse>(wwwText);
+            try
+            {
+                res = JsonUtility.FromJson<CategoriesIdResponse>(wwwText);
+            }
+            catch (ArgumentException)
+            {
+                // Text that is not JSON, such as an error page, gives no response.
+            }
             if (res == null)
             {
                 Debug.Log("Unexpected input: " + wwwText);
@@ -191,8 +209,16 @@ namespace ArtColoringBook.Utils
             while (!www.isDone)
                 yield return null;
             string wwwText = www.text;
+            www.Dispose();
             Debug.Log("RequestingCategory: " + wwwText);
-            res = JsonUtility.FromJson<CategoriesIdResponse>(wwwText);
+            try
+            {
+                res = JsonUtility.FromJson<CategoriesIdResponse>(wwwText);
+            }
+            catch (ArgumentException)
+            {
+                // Text that is not JSON, such as an error page, gives no response.
+            }
             if (res == null)
             {
                 Debug.Log("Unexpected input: " + wwwText);
@@ -233,7 +259,15 @@ namespace ArtColoringBook.Utils
             while (!www.isDone)
                 yield return null;
             string wwwText = www.text;
-            res = JsonUtility.FromJson<CategoriesIdResponse>(wwwText);
+            www.Dispose();
+            try
+            {
+                res = JsonUtility.FromJson<CategoriesIdResponse>(wwwText);
+            }
+            catch (ArgumentException)
+            {
+                // Text that is not JSON, such as an error page, gives no response.
+            }
             if (res == null)
             {
                 Debug.Log("Unexpected input: " + url + ": " + wwwText);
@@ -277,13 +311,21 @@ namespace ArtColoringBook.Utils
             while (!www.isDone)
                 yield return null;
             string wwwText = www.text;
+            www.Dispose();
             Debug.Log("Ads: " + wwwText);
             AdsResponse res = null;
             if (wwwText != null && wwwText != string.Empty)
             {
                 // The reply is wrapped in an ads field so JsonUtility, which needs an object at
                 // the root, can parse it.
-                res = JsonUtility.FromJson<AdsResponse>("{\"ads\":" + wwwText + "}");
+                try
+                {
+                    res = JsonUtility.FromJson<AdsResponse>("{\"ads\":" + wwwText + "}");
+                }
+                catch (ArgumentException)
+                {
+                    // Text that is not JSON, such as an error page, gives no response.
+                }
                 Debug.Log("Unexpected input: " + wwwText);
             }
             adsResponse = res;
