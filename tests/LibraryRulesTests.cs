@@ -138,6 +138,11 @@ namespace ArtColoringBook.Tests
             Assert.Equal(1, racks.Current);
             Assert.Equal(-1020, racks.Padding);
 
+            // A few pixels right: the padding snaps back left to page 1 (the steps are under a unit).
+            racks.Drag(4f);
+            Runtime.RunFrames(5);
+            Assert.Equal(-1020, racks.Padding);
+
             // Past the last page: the last page.
             racks.Drag(-8000f);
             Runtime.RunFrames(5);

@@ -490,7 +490,8 @@ namespace ArtColoringBook.Utils
 
         /// <summary>
         /// Animates padding to the target over about time seconds at constant speed, snapping to
-        /// the target once it reaches or passes it; direction is fixed at start.
+        /// the target once it reaches or passes it, or once a step is too short to move the whole
+        /// unit padding; direction is fixed at start.
         /// </summary>
         protected IEnumerator Move(float padding, float time, HorizontalLayoutGroup group)
         {
@@ -506,7 +507,7 @@ namespace ArtColoringBook.Utils
                 float v1 = (newP * pos);
                 float v2 = (padding * pos);
 
-                if (v1 >= v2)
+                if (v1 >= v2 || (int)newP == (int)p)
                 {
                     newP = padding;
                     finished = true;
