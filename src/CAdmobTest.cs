@@ -56,7 +56,8 @@ public class CAdmobTest : MonoBehaviour {
         // view.
         ready = false;
 
-        // Create a smart banner at the bottom of the screen.
+        // Create a smart banner at the bottom of the screen, in place of the previous one.
+        if (bannerView != null) bannerView.Destroy();
         bannerView = new BannerView(bannerId, AdSize.SmartBanner, AdPosition.Bottom);
 
         // Create the ad request.

@@ -106,6 +106,11 @@ namespace ArtColoringBook.Utils
                     // Started by name so that StopCoroutine by the same string can stop it.
                     StartCoroutine("Sliding");
                 }
+                else
+                {
+                    // Nothing slides yet, so a call once the ads exist starts it.
+                    isSliding = false;
+                }
             } 
             else
             {

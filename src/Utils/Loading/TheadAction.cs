@@ -5,7 +5,7 @@ namespace ArtColoringBook.Utils.Loading
     /// </summary>
     public abstract class TheadAction
     {
-        private bool _ready;
+        private volatile bool _ready;
 
         public abstract void Do();
 
