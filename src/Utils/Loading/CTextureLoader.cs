@@ -53,10 +53,20 @@ namespace ArtColoringBook.Utils.Loading
             else
             {
                 float time = Time.realtimeSinceStartup;
-                WWW www = new WWW(path);
-                yield return www;
-                // A failed request gives no texture, which the courier reports as a lost
-                // connection.
+                WWW www = null;
+                int tries = 0;
+                // A failed request is tried again a second later, three tries in all; then there is
+                // no texture, which the courier reports as a lost connection.
+                do
+                {
+                    if (www != null)
+                    {
+                        www.Dispose();
+                        yield return new WaitForSeconds(1f);
+                    }
+                    www = new WWW(path);
+                    yield return www;
+                } while (!string.IsNullOrEmpty(www.error) && ++tries < 3);
                 if (string.IsNullOrEmpty(www.error)) www.LoadImageIntoTexture(texture as Texture2D);
                 else texture = null;
                 Debug.Log("CTexture Loader Load Time " + (Time.realtimeSinceStartup - time));
