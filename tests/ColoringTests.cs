@@ -15,7 +15,7 @@ using Xunit;
 namespace ArtColoringBook.Tests
 {
     /// <summary>
-    /// The colouring scene's jobs (issue 4) on sketch 11 opened from the menu, and their rules.
+    /// The colouring scene's jobs on sketch 11 opened from the menu, and their rules.
     /// Its 128x128 map: zone 1 at pixel (10, 64), 2 at (64, 30), 3 (64, 60), 4 (64, 90), lines
     /// (zone 0) at (64, 20) and (22, 30). The page is 1000 px square from screen (40, 710).
     /// </summary>

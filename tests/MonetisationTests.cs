@@ -13,7 +13,7 @@ using Xunit;
 
 namespace ArtColoringBook.Tests
 {
-    /// <summary>Subscriptions, control panel, rate-us, ads and analytics (issue 7), and their branches.</summary>
+    /// <summary>Subscriptions, control panel, rate-us, ads and analytics, and their branches.</summary>
     public class MonetisationTests : IClassFixture<Backend>
     {
         private readonly Backend backend;

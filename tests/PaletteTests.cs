@@ -14,7 +14,7 @@ using Xunit;
 namespace ArtColoringBook.Tests
 {
     /// <summary>
-    /// The palette jobs (issue 5) on sketch 11 and their rules. Screen (540, 1210) is in zone 3,
+    /// The palette jobs on sketch 11 and their rules. Screen (540, 1210) is in zone 3,
     /// pixel (64, 64); the racks span y 210-510, the labels y 520-600.
     /// </summary>
     public class PaletteTests : IClassFixture<Backend>

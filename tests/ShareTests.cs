@@ -86,7 +86,7 @@ namespace ArtColoringBook.Tests
         }
     }
 
-    /// <summary>The share scene's jobs (issue 6) from colouring, and its picture rules.</summary>
+    /// <summary>The share scene's jobs from colouring, and its picture rules.</summary>
     public class ShareTests : IClassFixture<Backend>
     {
         private readonly Backend backend;

@@ -14,7 +14,7 @@ using Category = ArtColoringBook.Menu.Category;
 namespace ArtColoringBook.Tests
 {
     /// <summary>
-    /// The start's jobs (issue 3) through the Login and Menu scenes as the player builds them,
+    /// The start's jobs through the Login and Menu scenes as the player builds them,
     /// against the backend stand-in and its data (stubs/Server/data/catalog.json).
     /// </summary>
     public class StartTests : IClassFixture<Backend>
