@@ -25,9 +25,9 @@ public class ColorTools
     /// </summary>
     protected static float ChangeValue(float val, float x1, float x2, float xx1, float xx2)
     {
-        float df = x2 - x1;
-        float dff = xx2 - xx1;
-        return (((float)val) / df) * dff + xx1;
+        float fromRange = x2 - x1;
+        float toRange = xx2 - xx1;
+        return (val / fromRange) * toRange + xx1;
     }
 
     /// <summary>
@@ -70,7 +70,7 @@ public class ColorTools
     protected static void rgb2yuv(float r, float g,
                                      float b, ref float y, ref float c1, ref float c2)
     {
-        y = r * 0.299f + g * 0.587f + b * 0.114f;
+        y = r * Pr + g * Pg + b * Pb;
         c1 = r * -0.147f - g * 0.289f + b * 0.436f;
         c2 = r * 0.615f - g * 0.515f - b * 0.100f;
     }

@@ -57,9 +57,9 @@ namespace ArtColoringBook.Coloring.Palettes{
 			// which is then looked at again, and the moved ones are not looked at twice.
 			for (int i=0, n=items.Count; i<n; i++) {
 				if (items[i] is SamplePicked) {
-					MonoBehaviour clone = items[i];
+					MonoBehaviour picked = items[i];
 					items.RemoveAt(i);
-					items.Add(clone);
+					items.Add(picked);
 					i--;
 					n--;
 				}
@@ -202,22 +202,19 @@ namespace ArtColoringBook.Coloring.Palettes{
 		
 		public void Refresh() {
 			for (int i=0; i<this.samples.Length; i++) {
-				Sample smpl = (Sample) this.samples[i];
-				ProcessSample(smpl, i);
+				ProcessSample((Sample) this.samples[i], i);
 			}
 		}
 		
-		private Sample CreateSample(Sample grd) {
-			GameObject go = ((MonoBehaviour) grd).gameObject;
+		private Sample CreateSample(Sample sample) {
+			GameObject go = sample.gameObject;
 
 			go.transform.SetParent(this.Container, false);
 			RectTransform rt = (RectTransform) go.transform;
 			rt.localScale = new Vector3(1, 1, 1);
 			rt.anchoredPosition3D = new Vector3(rt.anchoredPosition3D.x, rt.anchoredPosition3D.y, 0);
 
-			Sample view = go.GetComponent<Sample>();
-
-			return view;
+			return go.GetComponent<Sample>();
 		}
 
 		public override void CorrectPosition () {
@@ -229,20 +226,20 @@ namespace ArtColoringBook.Coloring.Palettes{
 			}
 		}
 
-		private void ProcessSample(Sample s, int index) {
-			if (s == null) {
+		private void ProcessSample(Sample sample, int index) {
+			if (sample == null) {
 				return;
 			}
 			
-			RectTransform rt = (RectTransform) ((MonoBehaviour) s).transform;
+			RectTransform rt = (RectTransform) sample.transform;
 			// Cell size is taken once from the first processed sample; all samples are assumed to
 			// share it.
 			if (this.width < 0 || this.height < 0) {
 				this.width = rt.rect.width;
 				this.height = rt.rect.height;
-				this.mainHeight = ((RectTransform) s.main.transform).rect.height;
+				this.mainHeight = ((RectTransform) sample.main.transform).rect.height;
 
-				if (s is SamplePastel) {
+				if (sample is SamplePastel) {
 					this.yShift = -50;
 				}
 			}
@@ -251,8 +248,8 @@ namespace ArtColoringBook.Coloring.Palettes{
 
 			rt.anchoredPosition = GetPosition(index);
 			// Refresh calls this again, so the handler is taken off before it is added.
-			s.OnSelected -= OnSelected;
-			s.OnSelected += OnSelected;
+			sample.OnSelected -= OnSelected;
+			sample.OnSelected += OnSelected;
 		}
 
 		private Vector2 GetPosition(int index, bool theory=false) {
@@ -268,7 +265,7 @@ namespace ArtColoringBook.Coloring.Palettes{
 				int length = this.evenRowCount + this.oddRowCount;
 				// Indices come in groups of 11: 0-4 form the even row, 5-10 the odd row; e.g.
 				// index 12 is group 1, even row, shift 1.
-				int g = (int) Mathf.Floor((float) index/(float) length);
+				int g = (int) Mathf.Floor((float) index/length);
 				int remains = index - g * length;
 				
 				int group = remains <= (this.evenRowCount - 1) ? 0 : 1;

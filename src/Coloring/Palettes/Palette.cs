@@ -232,8 +232,7 @@ namespace ArtColoringBook.Coloring.Palettes
 			// Guards clicks arriving before Load or after the shelf count shrinks.
 			if (instance == null || current >= instance.shelfs.Length) return;
 
-            MonoBehaviour sampleObj = instance.shelfs[current].GetClickedSample(Input.mousePosition);
-            Sample clickedSample = (Sample)sampleObj;
+            Sample clickedSample = (Sample)instance.shelfs[current].GetClickedSample(Input.mousePosition);
 
             // Tapping empty space leaves edit mode.
             if (clickedSample == null)

@@ -21,7 +21,7 @@ namespace ArtColoringBook.Coloring.Palettes
 
 			for (int w = 0; w < texture2D.width; ++w)
 			{
-				float evaluate = (float)w / (float)texture2D.width;
+				float evaluate = (float)w / texture2D.width;
 				for (int h = 0; h < texture2D.height; ++h)
 				{
 					texture2D.SetPixel(w, h, gradient.Evaluate(evaluate));

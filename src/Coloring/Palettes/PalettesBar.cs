@@ -7,7 +7,7 @@ namespace ArtColoringBook.Coloring.Palettes
 	public class PalettesBar : MonoBehaviour
 	{
 		public delegate void PaletteOpened(bool open);
-		public delegate void PaletteSelected(Packs asset);
+		public delegate void PaletteSelected(Packs packs);
 
         public PaletteSelected OnPaletteSelected;
         public PaletteOpened OnPaletteOpened;
@@ -168,14 +168,14 @@ namespace ArtColoringBook.Coloring.Palettes
             rtrans.localScale = new Vector3(1f, 1f, 1f);
             rtrans.anchoredPosition3D = new Vector3(rtrans.anchoredPosition3D.x, rtrans.anchoredPosition3D.y, 0.00f);
 
-            PaletteButton pB = buttonGO.GetComponent<PaletteButton>();
-			pB.packs = model.packs;
-			pB.icon.sprite = model.icon;
-			pB.label.text = model.name;
+            PaletteButton paletteButton = buttonGO.GetComponent<PaletteButton>();
+			paletteButton.packs = model.packs;
+			paletteButton.icon.sprite = model.icon;
+			paletteButton.label.text = model.name;
 
-			// Captures pB so each listener reports its own button.
-			pB.button.onClick.AddListener(() => OnPaletteButtonClick(pB));
-			return pB;
+			// Captures paletteButton so each listener reports its own button.
+			paletteButton.button.onClick.AddListener(() => OnPaletteButtonClick(paletteButton));
+			return paletteButton;
 		}
 
         private void OnPaletteButtonClick(PaletteButton btn)

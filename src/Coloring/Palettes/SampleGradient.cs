@@ -37,9 +37,9 @@ namespace ArtColoringBook.Coloring.Palettes
             DrawGradient();
         }
 
-        public void SetGradient(Gradient clr)
+        public void SetGradient(Gradient grd)
         {
-            gradient = clr;
+            gradient = grd;
         }
 
         /// <summary>

@@ -71,8 +71,8 @@ namespace ArtColoringBook.Coloring.Palettes
             // reads column 44.
             int idxI = Mathf.Abs(i % src.width);
             int idxJ = Mathf.Abs(j % src.height);
-            Color alpha = src.GetPixel(idxI, idxJ);
-            return ColorTools.ChangeBlackAndWhite(color, alpha.r);
+            Color pixel = src.GetPixel(idxI, idxJ);
+            return ColorTools.ChangeBlackAndWhite(color, pixel.r);
         }
     }
 }
