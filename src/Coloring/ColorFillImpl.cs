@@ -15,15 +15,15 @@ namespace ArtColoringBook.Coloring {
             return color;
         }
 
-        public Color Evaluate(float pixel) {
+        public Color Evaluate(float ratio) {
             return Evaluate();
         }
 
         public bool IsEqual(FillImpl impl) {
             // A direct cast throws for a different FillImpl type rather than yielding null, so
             // callers should compare like with like.
-            var _obj = (ColorFillImpl)impl;
-            return _obj != null && _obj.color == this.color;
+            var other = (ColorFillImpl)impl;
+            return other != null && other.color == this.color;
         }
 
         public Color Evaluate(int x, int y) {

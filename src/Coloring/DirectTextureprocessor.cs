@@ -183,7 +183,7 @@ namespace ArtColoringBook.Coloring {
             for (int i = 0; i < colors.Length; i++) {
                 if (mapBuilder.map.map[i] == index) {
                     pixelPosition++;
-                    colors[i] = fillType.Evaluate(((float)pixelPosition) / ((float)totalPixels));
+                    colors[i] = fillType.Evaluate(((float)pixelPosition) / totalPixels);
                 }
             }
         }
@@ -291,8 +291,7 @@ namespace ArtColoringBook.Coloring {
         protected float getDistance(Vector2 p1, Vector2 p2) {
             Vector2 vectorBetweenPoints = new Vector2(p1[0] - p2[0], p1[1] - p2[1]);
             float distanceSquared = vectorBetweenPoints[0] * vectorBetweenPoints[0] + vectorBetweenPoints[1] * vectorBetweenPoints[1];
-            float distance = Mathf.Sqrt(distanceSquared);
-            return distance;
+            return Mathf.Sqrt(distanceSquared);
         }
         /// <summary>
         /// Distance from p to the segment p0-p1. When the projection falls before p0 or past p1,
@@ -331,18 +330,17 @@ namespace ArtColoringBook.Coloring {
             Texture2D image = GetTexture();
             int i_width = impl.GetTexture().width;
             int i_height = impl.GetTexture().height;
-            // Centres the brush texture on the hit; despite their names, row is the x start and
-            // col the y start.
-            int row = (int)hit.x - (i_width / 2);
-            int col = (int)hit.y - (i_height / 2);
-            for (int x = row; x < row + i_width; x++) {
-                for (int y = col; y < col + i_height; y++) {
+            // Centres the brush texture on the hit.
+            int startX = (int)hit.x - (i_width / 2);
+            int startY = (int)hit.y - (i_height / 2);
+            for (int x = startX; x < startX + i_width; x++) {
+                for (int y = startY; y < startY + i_height; y++) {
                     if (x < 0 || x >= image.width || y < 0 || y >= image.height) continue;
                     int pixelPosition = y * image.width + x;
                     if (mapBuilder.map.map[pixelPosition] != impl.Index) continue;
                     // Brush texture coordinates are relative to the stamp corner, and the existing
                     // pixel is passed so the brush can blend into it.
-                    colors[pixelPosition] = impl.Evaluate(x - row, y - col, colors[pixelPosition]);
+                    colors[pixelPosition] = impl.Evaluate(x - startX, y - startY, colors[pixelPosition]);
                 }
             }
         }

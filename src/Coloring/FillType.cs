@@ -29,12 +29,11 @@ namespace ArtColoringBook.Coloring {
 					CreateGradientFillImpl(((SampleGradient)sample).GetGradient());
 					break;
 				case SampleType.TEXTURE_FILL:
-					SampleTexture _impl = (SampleTexture)sample;
-					CreateTextureFillImpl(_impl.GetTexture(), _impl.GetColor(), _impl.isBlack);
+					SampleTexture textureSample = (SampleTexture)sample;
+					CreateTextureFillImpl(textureSample.GetTexture(), textureSample.GetColor(), textureSample.isBlack);
 					break;
 				case SampleType.PASTEL:
-					SamplePastel _sample = ((SamplePastel)sample);
-					CreatePastelImpl(_sample.GetColor());
+					CreatePastelImpl(((SamplePastel)sample).GetColor());
 					break;
 			}
 		}
@@ -104,8 +103,8 @@ namespace ArtColoringBook.Coloring {
 		public bool IsEqual(FillImpl impl) {
 			// Takes a FillImpl but casts it to FillType, so the argument has to be a FillType
 			// wrapper.
-			var _obj = (FillType)impl;
-			return _obj != null && _obj.impl.IsEqual(this.impl);
+			var other = (FillType)impl;
+			return other != null && other.impl.IsEqual(this.impl);
 		}
 
 		public void SetIndex(int index, Vector2 hit) { 

@@ -18,9 +18,9 @@ namespace ArtColoringBook.Coloring {
 			return Evaluate(0.5f);
 		}
 		public bool IsEqual(FillImpl impl) {
-			var _obj = (GradientFillImpl)impl;
+			var other = (GradientFillImpl)impl;
 			// Compares gradient references, so two gradients with equal keys still differ.
-			return _obj != null && _obj.gradient == this.gradient;
+			return other != null && other.gradient == this.gradient;
 		}
 
 		public Color Evaluate(int x, int y) {

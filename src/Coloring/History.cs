@@ -40,9 +40,9 @@ namespace ArtColoringBook.Coloring {
             }
             // Undo returns the event that was applied so the caller can revert it, then steps
             // back.
-            HistoryEvent DoIt = GetCurrent();
+            HistoryEvent undone = GetCurrent();
             current -= 1;
-            return DoIt;
+            return undone;
         }
         
 

@@ -61,8 +61,8 @@ namespace ArtColoringBook.Coloring {
 
 		public override bool Equals(object obj) {
 			// A direct cast throws for another type rather than returning false.
-			var _obj = (HistoryEvent)obj;
-			return (_obj != null && Equals(_obj));
+			var other = (HistoryEvent)obj;
+			return (other != null && Equals(other));
 		}
 		/// <summary>
 		/// Compares zone indexes and fills in order; hits and the before fill are not compared.

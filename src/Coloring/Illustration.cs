@@ -112,7 +112,7 @@ namespace ArtColoringBook.Coloring
 			RectTransform rTarget = (RectTransform) transform;
 			// Fits the page to the map's aspect ratio inside the current box, e.g. a 1000x500 map
 			// in 800x800 gives 800x400; page, reference and target share that size.
-			float ratio = (float)map.map.width / (float)map.map.height;
+			float ratio = (float)map.map.width / map.map.height;
 			Vector2 size;
 			if (ratio > 1) {
 				size = new Vector2(rTarget.sizeDelta.x, rTarget.sizeDelta.y / ratio);
@@ -161,10 +161,10 @@ namespace ArtColoringBook.Coloring
 			Texture2D tex = new Texture2D (w, h);
 			Color[] colors = tex.GetPixels ();
 			
-			Color t = new Color (0, 0, 0, 0);
+			Color transparent = new Color (0, 0, 0, 0);
 			for (int i=0; i<clrs.Length; i++) {
 				// Zone 0 is drawn black as outline, every other zone fully transparent.
-				colors [i] = clrs [i] == 0 ? Color.black : t;
+				colors [i] = clrs [i] == 0 ? Color.black : transparent;
 			}
 			
 			tex.SetPixels (colors);
@@ -371,14 +371,14 @@ namespace ArtColoringBook.Coloring
 		}
 
 		private Vector2 GetHit(Vector3 position) {
-			PointerEventData p = new PointerEventData(EventSystem.current);
-			p.position = position;
+			PointerEventData eventData = new PointerEventData(EventSystem.current);
+			eventData.position = position;
 			
-			List <RaycastResult> ress = new List<RaycastResult>();
-			EventSystem.current.RaycastAll(p, ress);
+			List <RaycastResult> results = new List<RaycastResult>();
+			EventSystem.current.RaycastAll(eventData, results);
 			
-			if (ress.Count > 0) {
-				RaycastResult res = GetRaycast(reference.gameObject, ress.ToArray());
+			if (results.Count > 0) {
+				RaycastResult res = GetRaycast(reference.gameObject, results.ToArray());
 				if (res.gameObject != null) {
 					RectTransform imgRs = (RectTransform) reference.transform;
 					return GetImgClickedPos(imgRs, res.screenPosition);
@@ -388,12 +388,12 @@ namespace ArtColoringBook.Coloring
 			return new Vector2(-1f, -1f);
 		}
 
-		private RaycastResult GetRaycast(GameObject go, RaycastResult[] ress) {
+		private RaycastResult GetRaycast(GameObject go, RaycastResult[] results) {
 			RaycastResult res = new RaycastResult ();
 			
-			for (int a=0; a<ress.Length; a++) {
-				if (ress[a].gameObject == go) {
-					res = ress[a];
+			for (int a=0; a<results.Length; a++) {
+				if (results[a].gameObject == go) {
+					res = results[a];
 					break;
 				}
 			}

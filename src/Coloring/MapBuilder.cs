@@ -64,21 +64,21 @@ namespace ArtColoringBook.Coloring
 			List<int> decoded = new List<int> ();
 
 			for (int i=0; i<mapRaw.Length/2; i++) {
-				int color = mapRaw[2*i];
+				int zone = mapRaw[2*i];
 				int count = mapRaw[2*i+1];
 
-				if (color > this.max) {
-					this.max = color;
+				if (zone > this.max) {
+					this.max = zone;
 				}
 
-				if (!this.counts.ContainsKey(color)) {
-					this.counts.Add(color, 0);
+				if (!this.counts.ContainsKey(zone)) {
+					this.counts.Add(zone, 0);
 				}
 
-				this.counts[color] += count;
+				this.counts[zone] += count;
 
 				for (int j=0; j<count; j++) {
-					decoded.Add(color);
+					decoded.Add(zone);
 				}
 			}
 
@@ -165,8 +165,7 @@ namespace ArtColoringBook.Coloring
 				return GetBorderZone ();
 			}
 			
-			int color = map.map [x + y * map.width];
-			return color;
+			return map.map [x + y * map.width];
 		}
 
 		public int GetZoneCount (int index) {

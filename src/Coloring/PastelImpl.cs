@@ -30,9 +30,9 @@ namespace ArtColoringBook.Coloring
 			get{  return _hit; }
 		}
 
-		public void SetIndex(int i, Vector2 hit)
+		public void SetIndex(int index, Vector2 hit)
 		{
-			_index = i;
+			_index = index;
 			_hit = hit;
 		}
 			

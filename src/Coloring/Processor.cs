@@ -126,9 +126,9 @@ namespace ArtColoringBook.Coloring
 				{
 					int mark = e.index[0];
 
-					List<FillType> ft = new List<FillType>();
-					List<Vector2> vt = new List<Vector2>();
-					List<int> id = new List<int>();
+					List<FillType> fillTypes = new List<FillType>();
+					List<Vector2> hits = new List<Vector2>();
+					List<int> indexes = new List<int>();
 
 					int startIndex = 0;
 					// Walks back from the current entry; each event is identified by the zone
@@ -141,9 +141,9 @@ namespace ArtColoringBook.Coloring
 						{
 							if (ev.after[0].Type != SampleType.PASTEL)
 							{
-								ft.Add(ev.after[0]);
-								vt.Add(ev.hit[0]);
-								id.Add(mark);
+								fillTypes.Add(ev.after[0]);
+								hits.Add(ev.hit[0]);
+								indexes.Add(mark);
 								break;
 							}
 							else
@@ -151,45 +151,45 @@ namespace ArtColoringBook.Coloring
 								startIndex = i;
 								for (int j = ev.hit.Count - 1; j >= 0; j--)
 								{
-									ft.Add(ev.after[j]);
-									vt.Add(ev.hit[j]);
-									id.Add(mark);
+									fillTypes.Add(ev.after[j]);
+									hits.Add(ev.hit[j]);
+									indexes.Add(mark);
 								}
 								// To stop at first item at zone
-								ft.Add(null);
-								vt.Add(Vector2.zero);
-								id.Add(0);
+								fillTypes.Add(null);
+								hits.Add(Vector2.zero);
+								indexes.Add(0);
 							}
 
 						}
 					}
-					if (ft.Count > 0)
+					if (fillTypes.Count > 0)
 					{
 						// If the list ends with a separator, the entry before it is the oldest
 						// fill found.
-						FillType last = ft[ft.Count - 1] != null ? ft[ft.Count - 1]: ft[ft.Count - 2];
+						FillType last = fillTypes[fillTypes.Count - 1] != null ? fillTypes[fillTypes.Count - 1]: fillTypes[fillTypes.Count - 2];
 						// Only pastel strokes were found, so the zone's state before the oldest
 						// one is the base.
 						if (last.Type == SampleType.PASTEL)
 						{
-							ft.Add(history.log[startIndex].before != null ? history.log[startIndex].before : FillType.Default);
-							vt.Add(e.hit[0]);
-							id.Add(mark);
+							fillTypes.Add(history.log[startIndex].before != null ? history.log[startIndex].before : FillType.Default);
+							hits.Add(e.hit[0]);
+							indexes.Add(mark);
 						}
 						// Collected newest first; reversed so the base fill comes first and
 						// strokes replay in order.
-						ft.Reverse();
-						vt.Reverse();
-						id.Reverse();
+						fillTypes.Reverse();
+						hits.Reverse();
+						indexes.Reverse();
 					}
 					else
 					{
-						ft.Add(e.before != null ? e.before : FillType.Default);
-						vt.Add(e.hit[0]);
-						id.Add(e.index[0]);
+						fillTypes.Add(e.before != null ? e.before : FillType.Default);
+						hits.Add(e.hit[0]);
+						indexes.Add(e.index[0]);
 					}
-					Debug.Log("Trying to revert action: need to clear to " + ft[0] + " and then apply " +  (ft.Count - 1) + " fillTypes");
-					illustration.GetTarget().Fill(ft.ToArray(), vt.ToArray(), id.ToArray());
+					Debug.Log("Trying to revert action: need to clear to " + fillTypes[0] + " and then apply " +  (fillTypes.Count - 1) + " fillTypes");
+					illustration.GetTarget().Fill(fillTypes.ToArray(), hits.ToArray(), indexes.ToArray());
 				}
 				else
 				{
@@ -325,23 +325,22 @@ namespace ArtColoringBook.Coloring
 
 			// Reference is scaled onto the target; a 2048 wide reference over a 1024 wide target
 			// gives ratio 2.
-			float rfRatio = (float)reference.width / (float)target.width;
+			float rfRatio = (float)reference.width / target.width;
 			for (int i = 0; i < tgt.Length; i++)
 			{
-				int col = Mathf.FloorToInt((float)i / (float)target.width);
-				int row = i - col * target.width;
-				i = row + col * target.width;
-				int recol = Mathf.RoundToInt(col * rfRatio);
+				int row = Mathf.FloorToInt((float)i / target.width);
+				int col = i - row * target.width;
+				i = col + row * target.width;
 				int rerow = Mathf.RoundToInt(row * rfRatio);
-				int repos = rerow + recol * reference.width;
+				int recol = Mathf.RoundToInt(col * rfRatio);
+				int repos = recol + rerow * reference.width;
 				if (rfr.Length > repos)
 				{
 					// Overlays the reference by its alpha: opaque line pixels win, transparent
 					// ones show the fill.
 					float al = rfr[repos].a;
 					float al2 = 1.0f - al;
-					Color post = new Color(rfr[repos].r * al + tgt[i].r * al2, rfr[repos].g * al + tgt[i].g * al2, rfr[repos].b * al + tgt[i].b * al2, 1.0f);
-					tgt[i] = post;
+					tgt[i] = new Color(rfr[repos].r * al + tgt[i].r * al2, rfr[repos].g * al + tgt[i].g * al2, rfr[repos].b * al + tgt[i].b * al2, 1.0f);
 				}
 			}
 			Texture2D preview = new Texture2D(target.width, target.height);
@@ -432,7 +431,7 @@ namespace ArtColoringBook.Coloring
 			palettes.AddToRecent(sample);
 		}
 
-		protected void OnColorRequested(Illustration i, Vector2 hit, Vector2 prevHit, float pressure)
+		protected void OnColorRequested(Illustration source, Vector2 hit, Vector2 prevHit, float pressure)
 		{
 			MapBuilder builder = illustration.GetMapBilder();
 			Sample sample = palettes.palette.Sample;

@@ -36,9 +36,9 @@ namespace ArtColoringBook.Coloring {
         /// </summary>
         public void Prepare(MapBuilder builder, Texture2D progress = null) {
             mapBuilder = builder;
-            Texture2D s = new Texture2D(mapBuilder.map.width, mapBuilder.map.height);
+            Texture2D picture = new Texture2D(mapBuilder.map.width, mapBuilder.map.height);
             if (progress == null) {
-                colors = s.GetPixels();
+                colors = picture.GetPixels();
                 for (int i = 0; i < colors.Length; i++) {
                     colors[i] = Color.white;
                 }
@@ -53,30 +53,30 @@ namespace ArtColoringBook.Coloring {
                 if (progress == null) {
                     colors[i] = Color.white;
                 }
-                int v = mapBuilder.map.map[i];
+                int mark = mapBuilder.map.map[i];
                 // Each zone mark is encoded once and reused, so every pixel of a zone gets exactly
                 // the same reference color.
-                if (!dict.ContainsKey(v)) {
+                if (!dict.ContainsKey(mark)) {
                     // Splits a zone mark into three channels of two digits each for the _Ref
-                    // texture: for v = 120345, r0 = 12, r1 = 3, r2 = 45.
-                    float r0 = Mathf.FloorToInt(v / 10000.0f);
-                    float r1 = Mathf.FloorToInt((v - r0 * 10000) / 100.0f);
-                    float r2 = v - r0 * 10000 - r1 * 100;
+                    // texture: for mark = 120345, r0 = 12, r1 = 3, r2 = 45.
+                    float r0 = Mathf.FloorToInt(mark / 10000.0f);
+                    float r1 = Mathf.FloorToInt((mark - r0 * 10000) / 100.0f);
+                    float r2 = mark - r0 * 10000 - r1 * 100;
                     tc[i] = new Color(r2 / 100f, r1 / 100f, r0 / 100f);
-                    dict.Add(v, tc[i]);
+                    dict.Add(mark, tc[i]);
                 } else {
-                    tc[i] = dict[v];
+                    tc[i] = dict[mark];
                 }
             }
             t.SetPixels(tc);
             t.Apply();
-            s.SetPixels(colors);
-            s.Apply();
+            picture.SetPixels(colors);
+            picture.Apply();
             pastelMat = new Material(Shader.Find("Coloring/Pastel"));
             pastelMat.SetTexture("_Ref", t);
             pastelMat.SetFloat("_MainTexWidth", t.width);
             pastelMat.SetFloat("_MainTexHeight", t.height);
-            parent.image.texture = s;
+            parent.image.texture = picture;
             _ready = true;
         }
 
@@ -199,7 +199,7 @@ namespace ArtColoringBook.Coloring {
                     Debug.Log("PASTEL");
                     Debug.Log("From " + prevHit + " to " + hit);
                     PastelImpl impl = (PastelImpl) fillType.GetImpl();
-                    Texture2D texture1 = impl.GetTexture();
+                    Texture2D stamp = impl.GetTexture();
                     // Zone coordinates go to the shader normalized by the texture size; stroke
                     // endpoints go in pixels.
                     pastelMat.SetFloat("_ZoneX", refHit.x / texture.width);
@@ -218,9 +218,9 @@ namespace ArtColoringBook.Coloring {
                     pastelMat.SetTexture("_Source", texture);
                     pastelMat.SetFloat("_MainTexWidth", texture.width);
                     pastelMat.SetFloat("_MainTexHeight", texture.height);
-                    pastelMat.SetTexture("_Texture", texture1);
-                    pastelMat.SetFloat("_TextureWidth", texture1.width);
-                    pastelMat.SetFloat("_TextureHeight", texture1.height);
+                    pastelMat.SetTexture("_Texture", stamp);
+                    pastelMat.SetFloat("_TextureWidth", stamp.width);
+                    pastelMat.SetFloat("_TextureHeight", stamp.height);
                     return pastelMat;
                 }
             }
@@ -260,12 +260,12 @@ namespace ArtColoringBook.Coloring {
                         Vector2 prevHit = hits[i - 1];
                         Material material = GetMaterial(fillType, hit, prevHit, refHit);
                         
-                        RenderTexture renderTexture1 = RenderTexture.GetTemporary(mapBuilder.map.width, mapBuilder.map.height, 0, RenderTextureFormat.ARGB32);
+                        RenderTexture nextRenderTexture = RenderTexture.GetTemporary(mapBuilder.map.width, mapBuilder.map.height, 0, RenderTextureFormat.ARGB32);
                         // Each segment is drawn on top of the previous result, so the render
                         // textures are chained and only the newest is kept.
-                        Graphics.Blit(renderTexture, renderTexture1, material);
+                        Graphics.Blit(renderTexture, nextRenderTexture, material);
                         RenderTexture.ReleaseTemporary(renderTexture);
-                        renderTexture = renderTexture1;
+                        renderTexture = nextRenderTexture;
                     }
                 }
             }
@@ -281,7 +281,7 @@ namespace ArtColoringBook.Coloring {
         protected void PastelFill(FillType fillType, Vector2 hit, Vector2 prevHit) {
             Texture2D texture = GetTexture();
             PastelImpl impl = (PastelImpl) fillType.GetImpl();
-            Texture2D texture1 = impl.GetTexture();
+            Texture2D stamp = impl.GetTexture();
             Vector2 refHit = impl.Hit;
             pastelMat.SetFloat("_ZoneX", refHit.x / texture.width);
             pastelMat.SetFloat("_ZoneY", refHit.y / texture.height);
@@ -297,9 +297,9 @@ namespace ArtColoringBook.Coloring {
             pastelMat.SetTexture("_Source", texture);
             pastelMat.SetFloat("_MainTexWidth", texture.width);
             pastelMat.SetFloat("_MainTexHeight", texture.height);
-            pastelMat.SetTexture("_Texture", texture1);
-            pastelMat.SetFloat("_TextureWidth", texture1.width);
-            pastelMat.SetFloat("_TextureHeight", texture1.height);
+            pastelMat.SetTexture("_Texture", stamp);
+            pastelMat.SetFloat("_TextureWidth", stamp.width);
+            pastelMat.SetFloat("_TextureHeight", stamp.height);
             RenderTextureWithShader(pastelMat, texture);
         }
 

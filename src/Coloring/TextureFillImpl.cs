@@ -48,8 +48,8 @@ namespace ArtColoringBook.Coloring {
 		/// Equal when the other is a pattern fill of the same texture, tint and black mode.
 		/// </summary>
 		public bool IsEqual(FillImpl impl) {
-			TextureFillImpl _obj = impl as TextureFillImpl;
-			return _obj != null && _obj.texture == texture && _obj.color == color && _obj.isBlack == isBlack;
+			TextureFillImpl other = impl as TextureFillImpl;
+			return other != null && other.texture == texture && other.color == color && other.isBlack == isBlack;
 		}
 
 		public Texture2D GetTexture() {
