@@ -29,11 +29,9 @@ namespace ArtColoringBook.Utils
             Dictionary<int, FillType> dicFilling = new Dictionary<int,FillType>();
             if (filling != null)
             {
-                Filling.Fill[] fills = filling.fills;
-                foreach (Filling.Fill fill in fills)
+                foreach (Filling.Fill fill in filling.fills)
                 {
-                    string typeStr = fill.color;
-                    dicFilling.Add(fill.id, new FillType(typeStr));
+                    dicFilling.Add(fill.id, new FillType(fill.color));
                 }
             }
 

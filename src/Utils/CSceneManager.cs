@@ -142,16 +142,16 @@ namespace ArtColoringBook.Utils
 
         static protected CSceneController GetSceneControllerObject(string sceneName)
         {
-            string prenName = GetSceneControllerName(sceneName);
+            string controllerName = GetSceneControllerName(sceneName);
 
             // Scenes with no known controller tag give null.
-            if (prenName == string.Empty)
+            if (controllerName == string.Empty)
             {
                 return null;
             }
 
             // Throws if no object carries the tag.
-            return GameObject.FindGameObjectWithTag(prenName).GetComponent<CSceneController>();
+            return GameObject.FindGameObjectWithTag(controllerName).GetComponent<CSceneController>();
         }
 
         static public CSceneController GetCurrentSceneControllerObject()
@@ -187,19 +187,19 @@ namespace ArtColoringBook.Utils
         {
             float width = prev.rect.width;
 
-            float dest2 = 0;
-            float dest1;
+            float nextDest = 0;
+            float prevDest;
             if (left)
             {
                 prev.anchoredPosition = new Vector2(0, 0);
                 next.anchoredPosition = new Vector2(width, 0);
-                dest1 = -width;
+                prevDest = -width;
             }
             else
             {
                 prev.anchoredPosition = new Vector2(0, 0);
                 next.anchoredPosition = new Vector2(-width, 0);
-                dest1 = width;
+                prevDest = width;
             }
             float time = animationTime;
             // Each step is clamped to the time left, so the panels move exactly one width in
@@ -223,8 +223,8 @@ namespace ArtColoringBook.Utils
                 yield return new WaitForEndOfFrame();
             }
 
-            prev.anchoredPosition = new Vector2(dest1, 0);
-            next.anchoredPosition = new Vector2(dest2, 0);
+            prev.anchoredPosition = new Vector2(prevDest, 0);
+            next.anchoredPosition = new Vector2(nextDest, 0);
         }
 
         protected IEnumerator FadingOutScene(CanvasGroup group)

@@ -92,9 +92,9 @@ namespace ArtColoringBook.Utils
         /// </summary>
         public Library RetrieveLibrary()
         {
-            Library tmp = tempLibrary;
+            Library library = tempLibrary;
             tempLibrary = null;
-            return tmp;
+            return library;
         }
 
         /// <summary>
@@ -130,10 +130,10 @@ namespace ArtColoringBook.Utils
         /// </summary>
         public Texture2D RetrieveTexture()
         {
-            Texture2D tmp = tempTexture;
+            Texture2D texture = tempTexture;
             tempTexture = null;
 
-            return tmp;
+            return texture;
         }
 
         /// <summary>
@@ -288,10 +288,10 @@ namespace ArtColoringBook.Utils
         MapBuilder tempMapBuilder;
         public MapBuilder RetrieveMapBuilder()
         {
-            MapBuilder tmp = tempMapBuilder;
+            MapBuilder mapBuilder = tempMapBuilder;
             tempMapBuilder = null;
 
-            return tmp;
+            return mapBuilder;
         }
 
         public IEnumerator LoadingData(Sketch sketch)
@@ -388,12 +388,12 @@ namespace ArtColoringBook.Utils
             yield return StartCoroutine(DoingThreadAction(saver));
         }
 
-        public IEnumerator Saving(Library res)
+        public IEnumerator Saving(Library library)
         {
             string path = GetCategoriesPath();
             Debug.Log("Saving Library: " + path);
 
-            string line = JsonUtility.ToJson(res);
+            string line = JsonUtility.ToJson(library);
             Saver saver = new Saver(path, line);
             yield return StartCoroutine(DoingThreadAction(saver));
         }
@@ -406,12 +406,12 @@ namespace ArtColoringBook.Utils
         {
             Sketch sketch = CController.Instance.User.GetLibrary().GetSketch(id);
             string path = GetFillPath(id);
-            Filling json = CFillUtils.ExtractFilling(map);
+            Filling filling = CFillUtils.ExtractFilling(map);
 
-            string line = JsonUtility.ToJson(json);
+            string line = JsonUtility.ToJson(filling);
 
-            Debug.Log("Extracted " + json.fills.Length + ": " + line);
-            if(json.fills.Length > 0) {
+            Debug.Log("Extracted " + filling.fills.Length + ": " + line);
+            if(filling.fills.Length > 0) {
                 
                 Debug.Log("Saving map: " + path + ", " + line);
                 Saver saver = new Saver(path, line);

@@ -40,9 +40,9 @@ namespace ArtColoringBook.Utils
                     image[i][j] = input[i + j * w] == ind ? 1 : 0;
                 }
             }
-            LFFilter fm = new LFFilter();
+            LFFilter filter = new LFFilter();
             // The 0/1 mask is blurred, so edge pixels end up with values strictly between 0 and 1.
-            image = fm.ApplyMask(image, fm.LF20);
+            image = filter.ApplyMask(image, filter.LF20);
             for (int i = 0; i < w; i++)
             {
                 for (int j = 0; j < h; j++)

@@ -44,33 +44,33 @@ namespace ArtColoringBook.Utils
         {
             int halfCol = (int)Mathf.Floor(mask.values.Length / 2);
             int halfRow = 0;
-            float v = 0f;
+            float total = 0f;
             for(int mI = 0; mI < mask.values.Length; mI++)
             {
                 halfRow = (int)Mathf.Floor(mask.values[mI].Length / 2);
                 for (int mJ = 0; mJ < mask.values[mI].Length; mJ++)
                 {
-                    v += GetValue(input, i - (mI - halfCol), j - (mJ - halfRow)) * mask.values[mI][mJ];
+                    total += GetValue(input, i - (mI - halfCol), j - (mJ - halfRow)) * mask.values[mI][mJ];
                 }
             }
 
-            return mask.sum == 0? v : v / mask.sum;
+            return mask.sum == 0? total : total / mask.sum;
         }
 
         public float[][] ApplyMask(float[][] input, Mask mask)
         {
             // The result goes into a new array, so neighbours are always read from the unfiltered
             // input.
-            float[][] f = new float[input.Length][];
+            float[][] result = new float[input.Length][];
             for (int i = 0; i < input.Length; i++)
             {
-                f[i] = new float[input[i].Length];
+                result[i] = new float[input[i].Length];
                 for (int j = 0; j < input[i].Length; j++)
                 {
-                    f[i][j] = ApplyMask(input, i, j, mask);
+                    result[i][j] = ApplyMask(input, i, j, mask);
                 }
             }
-            return f;
+            return result;
         }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace ArtColoringBook.Utils
             }
             else
             {
-                float dist = Vector2.Distance(initPos, (Vector3)Input.mousePosition);
+                float dist = Vector2.Distance(initPos, Input.mousePosition);
                 // Without a drag, a release counts as a click only within distanceClickLimit
                 // pixels of the press point.
                 bool clicked = dist <= distanceClickLimit;

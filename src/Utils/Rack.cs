@@ -13,11 +13,11 @@ namespace ArtColoringBook.Utils
 
         public Label[] labels;
 
-        public void Init(string n, Shelf[] ps, Label[] ls)
+        public void Init(string newName, Shelf[] newShelves, Label[] newLabels)
         {
-            rackName = n;
-            shelfs = ps;
-            labels = ls;
+            rackName = newName;
+            shelfs = newShelves;
+            labels = newLabels;
         }
 
         /// <summary>

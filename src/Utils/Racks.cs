@@ -242,7 +242,7 @@ namespace ArtColoringBook.Utils
             if (follower != null)
             {
                 var followerPosition = GetLabelPositionInTransform(current);
-                follower.anchoredPosition = new Vector2((float)correctedValue + followerPosition, follower.anchoredPosition.y);
+                follower.anchoredPosition = new Vector2(correctedValue + followerPosition, follower.anchoredPosition.y);
             }
             // Speed keeps the last frame's velocity for the coasting coroutine, which multiplies
             // by the same deltaTime / 1000 factor so the units cancel.
@@ -367,7 +367,7 @@ namespace ArtColoringBook.Utils
                 if (follower != null)
                 {
                     var followerPosition = GetLabelPositionInTransform(current);
-                    follower.anchoredPosition = new Vector2((float)newValue + followerPosition, follower.anchoredPosition.y);
+                    follower.anchoredPosition = new Vector2(newValue + followerPosition, follower.anchoredPosition.y);
                 }
 
                 if (fadingTime < 0)
@@ -438,8 +438,7 @@ namespace ArtColoringBook.Utils
             if (newCurrent >= instance.shelfs.Length)
                 newCurrent = instance.shelfs.Length - 1;
 
-            float res = GеtPositionFor(newCurrent);
-            StartCoroutine(Move(res, 0.1f, group));
+            StartCoroutine(Move(GеtPositionFor(newCurrent), 0.1f, group));
 
 
             HorizontalLayoutGroup labelsGroup = labelsTransform.GetComponent<HorizontalLayoutGroup>();
@@ -495,24 +494,24 @@ namespace ArtColoringBook.Utils
         /// </summary>
         protected IEnumerator Move(float padding, float time, HorizontalLayoutGroup group)
         {
-            float dest = padding - group.padding.left;
-            float pos = dest > 0 ? 1 : -1;
+            float distance = padding - group.padding.left;
+            float direction = distance > 0 ? 1 : -1;
             bool finished = false;
             while (!finished)
             {
-                float p = group.padding.left;
-                float change = Time.deltaTime * (dest / time);
-                float newP = p + change;
+                float oldPadding = group.padding.left;
+                float change = Time.deltaTime * (distance / time);
+                float newPadding = oldPadding + change;
 
-                float v1 = (newP * pos);
-                float v2 = (padding * pos);
+                float signedNew = (newPadding * direction);
+                float signedTarget = (padding * direction);
 
-                if (v1 >= v2 || (int)newP == (int)p)
+                if (signedNew >= signedTarget || (int)newPadding == (int)oldPadding)
                 {
-                    newP = padding;
+                    newPadding = padding;
                     finished = true;
                 }
-                group.padding = new RectOffset((int)newP, 0, 0, 0);
+                group.padding = new RectOffset((int)newPadding, 0, 0, 0);
 
                 EvaluateRatio();
 
@@ -530,7 +529,7 @@ namespace ArtColoringBook.Utils
             float changeW = 0;
             float dX = destinationX - tr.anchoredPosition.x;
             float dW = destinationW - tr.sizeDelta.x;
-            float pos = dX > 0 ? 1 : -1;
+            float direction = dX > 0 ? 1 : -1;
             bool finished = false;
             while (!finished)
             {
@@ -542,10 +541,10 @@ namespace ArtColoringBook.Utils
                 changeW = Time.deltaTime * (dW / time);
                 float newPW = pW + changeW;
 
-                float v1X = (newPX * pos);
-                float v2X = (destinationX * pos);
+                float signedNewX = (newPX * direction);
+                float signedTargetX = (destinationX * direction);
 
-                if (v1X >= v2X)
+                if (signedNewX >= signedTargetX)
                 {
                     newPX = destinationX;
                     newPW = destinationW;

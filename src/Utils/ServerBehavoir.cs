@@ -243,7 +243,7 @@ namespace ArtColoringBook.Utils
                 yield return null;
             }
 
-            NewMethod();
+            BlockRequests();
 
             // Null or empty url releases the lock and ends without notifying listeners.
             if (url == null || url == string.Empty)
@@ -283,7 +283,7 @@ namespace ArtColoringBook.Utils
                 OnServerResponse(res);
         }
 
-        private void NewMethod()
+        private void BlockRequests()
         {
             Block();
         }
@@ -293,8 +293,7 @@ namespace ArtColoringBook.Utils
         /// </summary>
         public AdsResponse RetrieveAdsResponse()
         {
-            AdsResponse result = adsResponse;
-            return result;
+            return adsResponse;
         }
 
         public IEnumerator RequestingAds()

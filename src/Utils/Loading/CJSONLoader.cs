@@ -39,7 +39,7 @@ namespace ArtColoringBook.Utils.Loading
         {
             CJSONObject resultObject = null;
             try {
-                resultObject = (CJSONObject)JsonUtility.FromJson<T>(jsonString);
+                resultObject = JsonUtility.FromJson<T>(jsonString);
             }
             catch (System.Exception e)
             {

@@ -67,7 +67,7 @@ namespace ArtColoringBook.Utils.Loading
                     www = new WWW(path);
                     yield return www;
                 } while (!string.IsNullOrEmpty(www.error) && ++tries < 3);
-                if (string.IsNullOrEmpty(www.error)) www.LoadImageIntoTexture(texture as Texture2D);
+                if (string.IsNullOrEmpty(www.error)) www.LoadImageIntoTexture(texture);
                 else texture = null;
                 Debug.Log("CTexture Loader Load Time " + (Time.realtimeSinceStartup - time));
                 www.Dispose();

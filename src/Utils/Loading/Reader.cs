@@ -8,7 +8,7 @@ namespace ArtColoringBook.Utils.Loading
         protected string result;
         #endregion
         #region METHODS
-        public Reader(string p) { path = p; }
+        public Reader(string path) { this.path = path; }
         public override void Do()
         {
             // An empty file leaves this empty.

@@ -7,7 +7,7 @@ namespace ArtColoringBook.Utils.Loading
         public readonly string path;
         #endregion
         #region METHODS
-        public Remover(string p) { path = p; }
+        public Remover(string path) { this.path = path; }
         public override void Do()
         {
             // File.Delete does not throw for a missing file, so SetReady still runs.

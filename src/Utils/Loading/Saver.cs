@@ -12,16 +12,16 @@ namespace ArtColoringBook.Utils.Loading
         public readonly byte[] bytes;
         public readonly string text;
 
-        public Saver(string p, byte[] bs)
+        public Saver(string path, byte[] bytes)
         {
-            this.path = p;
-            this.bytes = bs;
+            this.path = path;
+            this.bytes = bytes;
         }
 
-        public Saver(string p, string t)
+        public Saver(string path, string text)
         {
-            this.path = p;
-            this.text = t;
+            this.path = path;
+            this.text = text;
         }
 
 
@@ -42,8 +42,8 @@ namespace ArtColoringBook.Utils.Loading
         protected void Save(string path, byte[] bytes)
         {
             FileStream file = File.Open(path, FileMode.Create);
-            BinaryWriter binaryReader = new BinaryWriter(file);
-            binaryReader.Write(bytes);
+            BinaryWriter binaryWriter = new BinaryWriter(file);
+            binaryWriter.Write(bytes);
             file.Close();
         }
     }
