@@ -44,20 +44,19 @@ public class SubsucriptionUI : MonoBehaviour
 
     protected string GetFixedPrice(string id)
     {
-        string tmp = JalleraIAPManager.Instance.GetPrice(id);
-        char[] ch = tmp.ToCharArray();
-        string p = string.Empty;
-        for (int i = 0; i < ch.Length; ++i)
+        char[] chars = JalleraIAPManager.Instance.GetPrice(id).ToCharArray();
+        string spaced = string.Empty;
+        for (int i = 0; i < chars.Length; ++i)
         {
-            p += ch[i] + " ";
+            spaced += chars[i] + " ";
         }
 
-        return p;
+        return spaced;
     }
 
     protected void UpdateButtons()
     {
-        autoDescriptionText.text = (string)("3-days free trial, then " + (MonthlySubsPrice != null ? MonthlySubsPrice.text : null) + ", auto renewing");
+        autoDescriptionText.text = "3-days free trial, then " + (MonthlySubsPrice != null ? MonthlySubsPrice.text : null) + ", auto renewing";
 
         if (!JalleraMonatization.Instance.CanAgainWeeklySubsucribe())
         {

@@ -59,20 +59,20 @@ namespace ArtColoringBook.Menu
         public void SetTexture(Texture2D texture)
         {
             adImg.texture = texture;
-            // Width over height, despite the name. Example: 200x400 gives 0.5.
-            float hByW = ((float)texture.width) / texture.height;
+            // Width over height. Example: 200x400 gives 0.5.
+            float aspect = ((float)texture.width) / texture.height;
             Vector2 size;
 
             RectTransform transform = gameObject.transform as RectTransform;
             // Portrait fills the tile's width and overflows in height (width 300, ratio 0.5 gives
             // 300x600); landscape fills the height instead.
-            if (hByW < 1)
+            if (aspect < 1)
             {
-                size = new Vector2(transform.rect.width, transform.rect.width / hByW);
+                size = new Vector2(transform.rect.width, transform.rect.width / aspect);
             }
             else
             {
-                size = new Vector2(transform.rect.height * hByW, transform.rect.height);
+                size = new Vector2(transform.rect.height * aspect, transform.rect.height);
             }
 
             adImg.transform.GetComponent<RectTransform>().sizeDelta = size;

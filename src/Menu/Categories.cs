@@ -16,9 +16,9 @@ namespace ArtColoringBook.Menu
         /// <summary>
         /// Each call creates a new rack and replaces the stored instance.
         /// </summary>
-        public void Load(Library categories)
+        public void Load(Library library)
         {
-            instance = GenerateRack(categories);
+            instance = GenerateRack(library);
         }
 
         public void UpdatePreview()
@@ -70,21 +70,21 @@ namespace ArtColoringBook.Menu
 
         protected override Rack GenerateRack(object data)
         {
-            Library categories = (Library)data;
+            Library library = (Library)data;
             List<Shelf> shelfs = new List<Shelf>();
             List<Label> labels = new List<Label>();
 
             // Shelves and labels are added in the same order, so index i of each refers to the
             // same category.
-            for (int i = 0; i < categories.categories.Length; i++)
+            for (int i = 0; i < library.categories.Length; i++)
             {
-                Model.Category category = categories.categories[i];
+                Model.Category category = library.categories[i];
                 shelfs.Add(CreateCategory(category));
                 labels.Add(CreateLabel(category.title, category.premium));
             }
 
-            GameObject instance = GameObject.Instantiate(CController.Instance.stock.rackPrefab, transform);
-            Rack categoriesRack = instance.GetComponent<Rack>();
+            GameObject obj = GameObject.Instantiate(CController.Instance.stock.rackPrefab, transform);
+            Rack categoriesRack = obj.GetComponent<Rack>();
             categoriesRack.Init("Main", shelfs.ToArray(), labels.ToArray());
 
             return categoriesRack;
@@ -128,9 +128,9 @@ namespace ArtColoringBook.Menu
         /// </summary>
         protected override void OnCurrentChange(int newCurrent, bool silent = false)
         {
-            int curr = current;
+            int previous = current;
             base.OnCurrentChange(newCurrent, silent || current == newCurrent);
-            if (curr == newCurrent)
+            if (previous == newCurrent)
             {
                 return;
             }
@@ -146,10 +146,10 @@ namespace ArtColoringBook.Menu
             }
             // Loads the preview under the pointer in the current shelf, if any.
             MonoBehaviour element = instance.shelfs[current].GetClickedSample(Input.mousePosition);
-            PreviewItem p = (PreviewItem)element;
-            if (p != null)
+            PreviewItem item = (PreviewItem)element;
+            if (item != null)
             {
-                p.Load();
+                item.Load();
             }
         }
 

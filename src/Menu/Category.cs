@@ -69,11 +69,11 @@ namespace ArtColoringBook.Menu
 
             return false;
         }
-        private void OnEvent(Vector2 arg0)
+        private void OnEvent(Vector2 position)
         {
             // Reaching the bottom of the scroll (y <= 0) loads the next batch, but only while
             // active, loaded and not already loading.
-            if (arg0.y <= 0 && active && Ready && !busy)
+            if (position.y <= 0 && active && Ready && !busy)
             {
                 StartCoroutine(LoadingNext(model, true));
             }
@@ -241,14 +241,14 @@ namespace ArtColoringBook.Menu
         {
             if (model.images != null)
             {
-                int i = items.Count;
+                int start = items.Count;
                 // 0 when a new element will be started, 1 when the last element still has room.
                 int cellIndex = elements.Count == 0 || elements[elements.Count - 1].Closed ? 0 : 1;
-                for (int count = i; count < i + loadLimit; count++)
+                for (int index = start; index < start + loadLimit; index++)
                 {
                     // Stops at the end of the model's images, so the last batch can hold fewer
                     // than loadLimit.
-                    if((count) > model.images.Length - 1)
+                    if((index) > model.images.Length - 1)
                     {
                         break;
                     }
@@ -256,7 +256,7 @@ namespace ArtColoringBook.Menu
                     {
                         cellIndex = 0;
                     }
-                    Add(model.GetSketch(count));
+                    Add(model.GetSketch(index));
                     cellIndex++;
                 }
 
@@ -293,8 +293,8 @@ namespace ArtColoringBook.Menu
         {
             GameObject obj = GameObject.Instantiate(CController.Instance.stock.menuElement.gameObject, Content);
             obj.transform.localScale = new Vector3(1, 1, 1);
-            RectTransform preload = ((RectTransform)obj.transform);
-            preload.anchoredPosition3D = new Vector3(preload.anchoredPosition.x, preload.anchoredPosition.y, 0);
+            RectTransform rectTransform = ((RectTransform)obj.transform);
+            rectTransform.anchoredPosition3D = new Vector3(rectTransform.anchoredPosition.x, rectTransform.anchoredPosition.y, 0);
 
             MenuElement item = obj.GetComponent<MenuElement>();
             elements.Add(item);

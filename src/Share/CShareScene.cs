@@ -37,7 +37,7 @@ namespace ArtColoringBook.Share
         public Texture2D watermark;
         Sketch sketch;
 
-        string hg = string.Empty;
+        string chosenHashtag = string.Empty;
         bool closed;
 
         /// <summary>
@@ -76,11 +76,11 @@ namespace ArtColoringBook.Share
             downloadBtn.onClick.AddListener(Download);
             shareBtn.onClick.AddListener(() => AskHashtag(ShareAny));
 
-            Vector2 referenceSize = AdMobManager.Instance.GetBannerSize();
+            Vector2 bannerSize = AdMobManager.Instance.GetBannerSize();
             // Ratio of screen height to canvas reference height; a 2160-pixel screen over a 1080
             // reference gives 2, so a 100-pixel banner is 50 canvas pixels.
             float screenToReferenceAspect = Screen.height / canvasScaler.referenceResolution.y;
-            float bannerHeightInCanvasPixels = referenceSize.y / screenToReferenceAspect;
+            float bannerHeightInCanvasPixels = bannerSize.y / screenToReferenceAspect;
 
             // With ads on, the buttons sit above the banner plus a 100-unit margin so the banner
             // does not cover them.
@@ -154,7 +154,7 @@ namespace ArtColoringBook.Share
         {
             image.texture = tex;
             RectTransform rt = (RectTransform)image.transform;
-            float heightRatio = (float)tex.width / (float)tex.height;
+            float heightRatio = (float)tex.width / tex.height;
             rt.sizeDelta = new Vector2(rt.sizeDelta.x, rt.sizeDelta.x / heightRatio);
         }
 
@@ -169,22 +169,22 @@ namespace ArtColoringBook.Share
             // A 1000-pixel-high picture gives a 150-pixel watermark; a 2:1 watermark then becomes
             // 300 wide.
             int watermarkHeight = Mathf.RoundToInt(tex.height * 0.15f);
-            int watermarkWidth = Mathf.RoundToInt(watermarkHeight * ((float)watermark.width / (float)watermark.height));
+            int watermarkWidth = Mathf.RoundToInt(watermarkHeight * ((float)watermark.width / watermark.height));
             // The resize works on a copy so the watermark asset is left unchanged for the next
             // call.
             Texture2D newWmarkRef = Instantiate(watermark);
             newWmarkRef.ResizePro(watermarkWidth, watermarkHeight, true);
 
-            int mySharedOffset = 5;
-            int textureOffset = 5;
+            int rightOffset = 5;
+            int bottomOffset = 5;
 
-            int textX = 0;
-            int textY = 0;
-            for (int x = tex.width - watermarkWidth - mySharedOffset; x < tex.width - mySharedOffset; x++)
+            int markX = 0;
+            int markY = 0;
+            for (int x = tex.width - watermarkWidth - rightOffset; x < tex.width - rightOffset; x++)
             {
-                for (int y = textureOffset; y < watermarkHeight + textureOffset; y++)
+                for (int y = bottomOffset; y < watermarkHeight + bottomOffset; y++)
                 {
-                    Color color = newWmarkRef.GetPixel(textX, textY);
+                    Color color = newWmarkRef.GetPixel(markX, markY);
                     Color bgColor = tex.GetPixel(x, y);
                     // Transparent or partly transparent background pixels are treated as white, so
                     // the stamped area is always opaque.
@@ -195,12 +195,12 @@ namespace ArtColoringBook.Share
                                                  color.b * color.a + bgColor.b * (1f - color.a),
                                                  1f);
                     tex.SetPixel(x, y, finalColor);
-                    // textX and textY walk the resized watermark in step with x and y; textY
+                    // markX and markY walk the resized watermark in step with x and y; markY
                     // returns to 0 at each new column.
-                    textY++;
+                    markY++;
                 }
-                textX++;
-                textY = 0;
+                markX++;
+                markY = 0;
             }
             tex.Apply();
             Destroy(newWmarkRef);
@@ -224,28 +224,28 @@ namespace ArtColoringBook.Share
         /// </summary>
         void AskHashtag(System.Action share)
         {
-            hashtag.Setup(h => { hg = h; share(); }, () => { hg = string.Empty; share(); });
+            hashtag.Setup(h => { chosenHashtag = h; share(); }, () => { chosenHashtag = string.Empty; share(); });
             hashtag.Open();
         }
 
         public void ShareAny()
         {
-            Share(new ShareSheet(), hg);
+            Share(new ShareSheet(), chosenHashtag);
             CEventCrier.Cry(this, CCryEvents.ResultShared, CController.Instance.User.GetSelected());
         }
         public void ShareFB()
         {
-            Share(new FBShareComposer(), hg);
+            Share(new FBShareComposer(), chosenHashtag);
             CEventCrier.Cry(this, CCryEvents.ResultShared, CController.Instance.User.GetSelected());
         }
         public void ShareInsta()
         {
-            Share(new ShareSheet(), hg);
+            Share(new ShareSheet(), chosenHashtag);
             CEventCrier.Cry(this, CCryEvents.ResultShared, CController.Instance.User.GetSelected());
         }
         public void ShareWhatsUp()
         {
-            Share(new WhatsAppShareComposer(), hg);
+            Share(new WhatsAppShareComposer(), chosenHashtag);
             CEventCrier.Cry(this, CCryEvents.ResultShared, CController.Instance.User.GetSelected());
         }
 
@@ -289,9 +289,9 @@ namespace ArtColoringBook.Share
             }
         }
 
-        protected void Share(object _shareSheet, string hg = null)
+        protected void Share(object _shareSheet, string hashtag = null)
         {
-            StartCoroutine(Sharing(_shareSheet, (Texture2D)image.texture, hg));
+            StartCoroutine(Sharing(_shareSheet, (Texture2D)image.texture, hashtag));
         }
 
         /// <summary>
@@ -372,11 +372,11 @@ namespace ArtColoringBook.Share
         /// Closes the loading indicator, waits for it to close, then fires the named notifier
         /// trigger, so the trigger name must match one in the animator.
         /// </summary>
-        protected IEnumerator NotifyAnimation(string e)
+        protected IEnumerator NotifyAnimation(string trigger)
         {
             loading.SetBool("Open", false);
             yield return new WaitForSeconds(0.25f);
-            notifier.SetTrigger(e);
+            notifier.SetTrigger(trigger);
         }
     }
 }
