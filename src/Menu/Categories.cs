@@ -172,7 +172,7 @@ namespace ArtColoringBook.Menu
             return newValue;
         }
 
-        protected override float GеtPositionForLabel(int index)
+        protected override float GetPositionForLabel(int index)
         {
             // The index is clamped to the valid label range.
             if (index < 0)

@@ -179,7 +179,7 @@ namespace ArtColoringBook.Utils
             if (dragged)
             {
                 HorizontalLayoutGroup group = racksTransform.GetComponent<HorizontalLayoutGroup>();
-                OnCurrentChange(GеtIndexAt(group.padding.left));
+                OnCurrentChange(GetIndexAt(group.padding.left));
             }
             else
             {
@@ -280,8 +280,8 @@ namespace ArtColoringBook.Utils
             int target = (int)(current - currentRatio / absRatio);
             target = target < 0 ? 0 : target >= instance.labels.Length ? instance.labels.Length - 1 : target;
 
-            float currentPosition = FixLabelPosition(GеtPositionForLabel(current));
-            float targetPosition = FixLabelPosition(GеtPositionForLabel(target));
+            float currentPosition = FixLabelPosition(GetPositionForLabel(current));
+            float targetPosition = FixLabelPosition(GetPositionForLabel(target));
             // Label padding and follower blend linearly between current and target. Example: ratio
             // 0.25, positions 0 and -300 give -75.
             float calculatedValue = absRatio * targetPosition + (1 - absRatio) * currentPosition;
@@ -390,7 +390,7 @@ namespace ArtColoringBook.Utils
             var labels = instance.labels;
             float min = 0;
 
-            float max = GеtPositionForLabel(labels.Length - 1);
+            float max = GetPositionForLabel(labels.Length - 1);
 
             if (newValue < max)
                 newValue = max;
@@ -438,11 +438,11 @@ namespace ArtColoringBook.Utils
             if (newCurrent >= instance.shelfs.Length)
                 newCurrent = instance.shelfs.Length - 1;
 
-            StartCoroutine(Move(GеtPositionFor(newCurrent), 0.1f, group));
+            StartCoroutine(Move(GetPositionFor(newCurrent), 0.1f, group));
 
 
             HorizontalLayoutGroup labelsGroup = labelsTransform.GetComponent<HorizontalLayoutGroup>();
-            float labelsPos = FixLabelPosition(GеtPositionForLabel(newCurrent));
+            float labelsPos = FixLabelPosition(GetPositionForLabel(newCurrent));
 
             StartCoroutine(Move(labelsPos, 0.1f, labelsGroup));
 
@@ -464,7 +464,7 @@ namespace ArtColoringBook.Utils
         {
 
         }
-        protected float GеtPositionFor(int index)
+        protected float GetPositionFor(int index)
         {
             HorizontalLayoutGroup group = racksTransform.GetComponent<HorizontalLayoutGroup>();
             // Page n sits n widths plus spacing to the left. Example: width 1000, spacing 20,
@@ -472,17 +472,17 @@ namespace ArtColoringBook.Utils
             return -index * (racksTransform.rect.width + group.spacing);
         }
 
-        protected virtual float GеtPositionForLabel(int index)
+        protected virtual float GetPositionForLabel(int index)
         {
 
             HorizontalLayoutGroup group = labelsTransform.GetComponent<HorizontalLayoutGroup>();
             return -index * (labelsTransform.rect.width + group.spacing);
         }
 
-        protected int GеtIndexAt(float padding)
+        protected int GetIndexAt(float padding)
         {
             HorizontalLayoutGroup group = racksTransform.GetComponent<HorizontalLayoutGroup>();
-            // Inverse of GеtPositionFor, rounding to the nearest page. Example: padding -1530,
+            // Inverse of GetPositionFor, rounding to the nearest page. Example: padding -1530,
             // stride 1020 gives 2 after rounding 1.5 half to even.
             return -Mathf.RoundToInt(padding / (racksTransform.rect.width + group.spacing));
         }
