@@ -15,12 +15,12 @@ namespace ArtColoringBook.Utils
         /// The image is read row-major, with index x + y*w; pixels equal to the given id become 1
         /// and all others 0.
         /// </summary>
-        public ImageFilter(int[] image, int width, int height, int identify = -1)
+        public ImageFilter(int[] image, int width, int height, int id = -1)
         {
             input = image;
             w = width;
             h = height;
-            ind = identify;
+            ind = id;
         }
 
         public override void Do()
