@@ -38,25 +38,32 @@ namespace Player
             return Capture(() => Console.Out.Write(Execute(line)));
         }
 
-        /// <summary>Runs the action with the console captured and returns the text.</summary>
+        /// <summary>
+        /// Runs the action with the console captured and returns the text. The capture is
+        /// synchronized, as a server thread in the same process may log to it meanwhile.
+        /// </summary>
         public static string Capture(Action action)
         {
             TextWriter old = Console.Out;
             StringWriter text = new StringWriter();
-            Console.SetOut(text);
+            TextWriter shared = TextWriter.Synchronized(text);
+            Console.SetOut(shared);
             try
             {
                 action();
             }
             catch (Exception e)
             {
-                text.WriteLine("error: " + e.Message);
+                shared.WriteLine("error: " + e.Message);
             }
             finally
             {
                 Console.SetOut(old);
             }
-            return text.ToString();
+            lock (shared)
+            {
+                return text.ToString();
+            }
         }
 
         private static string Execute(string line)
