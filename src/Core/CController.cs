@@ -68,18 +68,27 @@ namespace ArtColoringBook.Core
         /// </summary>
         public CUser TryRetrieveUser()
         {
-            if (!PlayerPrefs.HasKey(UserKey))
+            return ReadSaved<CUser>(UserKey);
+        }
+
+        /// <summary>
+        /// The object saved as JSON in PlayerPrefs under the key, or null when none was saved or
+        /// it cannot be read.
+        /// </summary>
+        internal static T ReadSaved<T>(string key) where T : class
+        {
+            if (!PlayerPrefs.HasKey(key))
             {
                 return null;
             }
 
             try
             {
-                return JsonUtility.FromJson<CUser>(PlayerPrefs.GetString(UserKey));
+                return JsonUtility.FromJson<T>(PlayerPrefs.GetString(key));
             }
             catch (ArgumentException e)
             {
-                Debug.Log("CController: unreadable user: " + e.Message);
+                Debug.Log("CController: unreadable " + key + ": " + e.Message);
                 return null;
             }
         }
@@ -141,22 +150,7 @@ namespace ArtColoringBook.Core
         /// </summary>
         public CustomPalettes GetCustomPalettes()
         {
-            CustomPalettes palettes = null;
-            if (PlayerPrefs.HasKey(CustomPalettesKey))
-            {
-                try
-                {
-                    palettes = JsonUtility.FromJson<CustomPalettes>(PlayerPrefs.GetString(CustomPalettesKey));
-                }
-                catch (ArgumentException e)
-                {
-                    Debug.Log("CController: unreadable custom palettes: " + e.Message);
-                }
-            }
-            if (palettes == null)
-            {
-                palettes = new CustomPalettes();
-            }
+            CustomPalettes palettes = ReadSaved<CustomPalettes>(CustomPalettesKey) ?? new CustomPalettes();
             if (palettes.palettes == null)
             {
                 palettes.palettes = new CustomPalette[0];

@@ -1,4 +1,3 @@
-using System;
 using ArtColoringBook.JSON;
 using UnityEngine;
 
@@ -23,43 +22,24 @@ namespace ArtColoringBook.Core
             {
                 if (recentPalette == null)
                 {
-                    recentPalette = Load();
+                    recentPalette = Complete(CController.ReadSaved<CustomPalette>(RecentPaletteKey));
                 }
                 return recentPalette;
             }
             set
             {
-                recentPalette = value;
-                if (recentPalette == null)
-                {
-                    recentPalette = new CustomPalette();
-                }
-                if (recentPalette.samples == null)
-                {
-                    recentPalette.samples = new CustomSample[0];
-                }
+                recentPalette = Complete(value);
                 PlayerPrefs.SetString(RecentPaletteKey, JsonUtility.ToJson(recentPalette));
                 PlayerPrefs.Save();
             }
         }
 
         /// <summary>
-        /// A missing or unreadable entry gives an empty palette.
+        /// The palette, or an empty one for null (a missing or unreadable entry), with its samples
+        /// never null.
         /// </summary>
-        protected CustomPalette Load()
+        protected static CustomPalette Complete(CustomPalette palette)
         {
-            CustomPalette palette = null;
-            if (PlayerPrefs.HasKey(RecentPaletteKey))
-            {
-                try
-                {
-                    palette = JsonUtility.FromJson<CustomPalette>(PlayerPrefs.GetString(RecentPaletteKey));
-                }
-                catch (ArgumentException e)
-                {
-                    Debug.Log("CData: unreadable recent palette: " + e.Message);
-                }
-            }
             if (palette == null)
             {
                 palette = new CustomPalette();
