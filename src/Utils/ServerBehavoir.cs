@@ -74,14 +74,7 @@ namespace ArtColoringBook.Utils
             string wwwText = www.text;
             www.Dispose();
             Debug.Log("Request Categories:" + wwwText);
-            try
-            {
-                res = JsonUtility.FromJson<CategoriesResponse>(wwwText);
-            }
-            catch (ArgumentException)
-            {
-                // Text that is not JSON, such as an error page, gives no response.
-            }
+            res = FromReply<CategoriesResponse>(wwwText);
             categoriesResponse = res;
 
             Release();
@@ -169,14 +162,7 @@ namespace ArtColoringBook.Utils
             string wwwText = www.text;
             www.Dispose();
             Debug.Log("RequestingCategory: " + wwwText);
-            try
-            {
-                res = JsonUtility.FromJson<CategoriesIdResponse>(wwwText);
-            }
-            catch (ArgumentException)
-            {
-                // Text that is not JSON, such as an error page, gives no response.
-            }
+            res = FromReply<CategoriesIdResponse>(wwwText);
             if (res == null)
             {
                 Debug.Log("Unexpected input: " + wwwText);
@@ -211,14 +197,7 @@ namespace ArtColoringBook.Utils
             string wwwText = www.text;
             www.Dispose();
             Debug.Log("RequestingCategory: " + wwwText);
-            try
-            {
-                res = JsonUtility.FromJson<CategoriesIdResponse>(wwwText);
-            }
-            catch (ArgumentException)
-            {
-                // Text that is not JSON, such as an error page, gives no response.
-            }
+            res = FromReply<CategoriesIdResponse>(wwwText);
             if (res == null)
             {
                 Debug.Log("Unexpected input: " + wwwText);
@@ -260,14 +239,7 @@ namespace ArtColoringBook.Utils
                 yield return null;
             string wwwText = www.text;
             www.Dispose();
-            try
-            {
-                res = JsonUtility.FromJson<CategoriesIdResponse>(wwwText);
-            }
-            catch (ArgumentException)
-            {
-                // Text that is not JSON, such as an error page, gives no response.
-            }
+            res = FromReply<CategoriesIdResponse>(wwwText);
             if (res == null)
             {
                 Debug.Log("Unexpected input: " + url + ": " + wwwText);
@@ -281,6 +253,21 @@ namespace ArtColoringBook.Utils
 
             if (OnServerResponse != null)
                 OnServerResponse(res);
+        }
+
+        /// <summary>
+        /// The reply as T, or null when its text is not JSON, such as an error page.
+        /// </summary>
+        private static T FromReply<T>(string text) where T : class
+        {
+            try
+            {
+                return JsonUtility.FromJson<T>(text);
+            }
+            catch (ArgumentException)
+            {
+                return null;
+            }
         }
 
         private void BlockRequests()
@@ -317,14 +304,7 @@ namespace ArtColoringBook.Utils
             {
                 // The reply is wrapped in an ads field so JsonUtility, which needs an object at
                 // the root, can parse it.
-                try
-                {
-                    res = JsonUtility.FromJson<AdsResponse>("{\"ads\":" + wwwText + "}");
-                }
-                catch (ArgumentException)
-                {
-                    // Text that is not JSON, such as an error page, gives no response.
-                }
+                res = FromReply<AdsResponse>("{\"ads\":" + wwwText + "}");
                 Debug.Log("Unexpected input: " + wwwText);
             }
             adsResponse = res;
