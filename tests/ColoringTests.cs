@@ -320,19 +320,19 @@ namespace ArtColoringBook.Tests
             sample.SetColor(brush);
             Func<int, Vector2> xy = i => new Vector2(i % 128, i / 128);
 
-            // Pixels (40, 30) to (80, 30) in page units; pixels lie before, beside and past it.
-            Page.GetTarget().Fill(new[] { new FillType(sample), new FillType(sample) }, new[] { new Vector2(312.5f, 234.375f), new Vector2(625f, 234.375f) }, new[] { 2, 2 });
+            // Pixels (40, 30) to (80, 30); pixels lie before, beside and past it.
+            Page.GetTarget().Fill(new[] { new FillType(sample), new FillType(sample) }, new[] { new Vector2(40, 30), new Vector2(80, 30) }, new[] { 2, 2 });
             Shows(2, i => Blend(Color.white, brush, Vector2.Distance(xy(i), new Vector2(Mathf.Clamp(i % 128, 40, 80), 30))));
             Assert.Equal(16384 - Zone(2).Length, Shot.GetPixels().Count(c => c == Color.white));
 
             Color[] segment = Shot.GetPixels();
-            Page.GetTarget().Fill(new[] { new FillType(sample) }, new[] { new Vector2(468.75f, 312.5f) }, new[] { 2 });
+            Page.GetTarget().Fill(new[] { new FillType(sample) }, new[] { new Vector2(60, 40) }, new[] { 2 });
             Shows(2, i => Blend(segment[i], brush, Vector2.Distance(xy(i), new Vector2(60, 40))));
 
             // Five points are drawn in batches of three; the second batch starts at the first's last point.
             Page.GetTarget().Clear();
             float[] x = { 25, 30, 35, 95, 100 };
-            Page.GetTarget().Fill(x.Select(p => new FillType(sample)).ToArray(), x.Select(p => new Vector2(p, 30) * 7.8125f).ToArray(), new[] { 2, 2, 2, 2, 2 });
+            Page.GetTarget().Fill(x.Select(p => new FillType(sample)).ToArray(), x.Select(p => new Vector2(p, 30)).ToArray(), new[] { 2, 2, 2, 2, 2 });
             Shows(2, i => Enumerable.Range(0, 4).Aggregate(Color.white, (c, s) => Blend(c, brush, Vector2.Distance(xy(i), new Vector2(Mathf.Clamp(i % 128, x[s], x[s + 1]), 30)))));
         }
 

@@ -89,14 +89,13 @@ namespace ArtColoringBook.Coloring {
         }
 
         /// <summary>
-        /// Replays fills whose hits are in the parent's rect units, as history keeps them: a plain
-        /// fill refills its zone, pastel points are drawn as a stroke in the zone of the run's
-        /// first point, and a null ends the run.
+        /// Replays fills whose hits are in texture pixels: a plain fill refills its zone, pastel
+        /// points are drawn as a stroke in the zone of the run's first point, and a null ends the
+        /// run.
         /// </summary>
         public void Fill(FillType[] fillTypes, Vector2[] hits, int[] indexes) {
             if (!IsReady()) return;
 
-            Rect rect = ((RectTransform)parent.transform).rect;
             int zone = -1;
             for (int i = 0; i < fillTypes.Length; i++) {
                 if (fillTypes[i] == null) {
@@ -104,14 +103,13 @@ namespace ArtColoringBook.Coloring {
                     zone = -1;
                     continue;
                 }
-                Vector2 hit = new Vector2(hits[i].x / rect.width * GetWidth(), hits[i].y / rect.height * GetHeight());
                 int index = indexes[i];
                 if (fillTypes[i].Type == Palettes.SampleType.PASTEL) {
                     if (zone < 0) zone = index;
                     index = zone;
                     fillTypes[i].SetIndex(zone, hits[i]);
                 }
-                Fill(fillTypes[i], index, hit, hit);
+                Fill(fillTypes[i], index, hits[i], hits[i]);
             }
             Release();
         }

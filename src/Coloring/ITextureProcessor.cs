@@ -15,7 +15,7 @@ namespace ArtColoringBook.Coloring {
 		int GetWidth();
 		int GetHeight();
 		Texture2D GetTexture();
-		/// <summary>Replays a stroke; a null fill type separates runs.</summary>
+		/// <summary>Replays a stroke, its hits in texture pixels; a null fill type separates runs.</summary>
 		void Fill(FillType[] fillTypes, Vector2[] hits, int[] indexes);
 		void Fill(FillType fillType, int index, Vector2 hit, Vector2 prevHit);
 		void Fill(FillType fillType, Vector2 hit, Vector2 prevHit);

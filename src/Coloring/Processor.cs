@@ -189,7 +189,7 @@ namespace ArtColoringBook.Coloring
 						indexes.Add(e.index[0]);
 					}
 					Debug.Log("Trying to revert action: need to clear to " + fillTypes[0] + " and then apply " +  (fillTypes.Count - 1) + " fillTypes");
-					illustration.GetTarget().Fill(fillTypes.ToArray(), hits.ToArray(), indexes.ToArray());
+					illustration.GetTarget().Fill(fillTypes.ToArray(), hits.ConvertAll(ConvertToReal).ToArray(), indexes.ToArray());
 				}
 				else
 				{
@@ -225,7 +225,7 @@ namespace ArtColoringBook.Coloring
 				}
 				else if (e.hit.Count > 0)
 				{
-					illustration.GetTarget ().Fill (e.after.ToArray(), e.hit.ToArray(), e.index.ToArray());
+					illustration.GetTarget ().Fill (e.after.ToArray(), e.hit.ConvertAll(ConvertToReal).ToArray(), e.index.ToArray());
 				}
 				UpdateHistoryButtons ();
 			}

@@ -142,11 +142,6 @@ namespace ArtColoringBook.Coloring {
             if (!IsReady())
                 return;
             prevTime = Time.realtimeSinceStartup;
-            // History keeps hits in the parent's rect units; strokes are drawn in texture pixels.
-            Rect rect = ((RectTransform) parent.transform).rect;
-            for (int i = 0; i < hits.Length; i++) {
-                hits[i] = new Vector2(hits[i].x / rect.width * GetWidth(), hits[i].y / rect.height * GetHeight());
-            }
             PastelFill(fillTypes, hits);
             colorsPending = true;
         }
