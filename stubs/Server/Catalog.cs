@@ -1,4 +1,5 @@
 // Stand-in for the game's backend: the index of its data folder (data/catalog.json).
+using System;
 using System.IO;
 using System.Text.Json;
 
@@ -42,7 +43,7 @@ namespace ColoringServer
         public int id;
         public int category_id;
         public bool premium;
-        public string created_at;
+        public DateTimeOffset created_at;
         public int views;
         public string texture;
         public string preview;

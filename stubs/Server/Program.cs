@@ -35,10 +35,6 @@ namespace ColoringServer
         private static readonly object Gate = new object();
         private static Catalog catalog;
         private static string dataDir;
-        /// <summary>
-        /// Views of each sketch: the catalog's count plus the views counted since the start.
-        /// </summary>
-        private static Dictionary<int, int> views;
 
         public static int Main(string[] args)
         {
@@ -63,7 +59,6 @@ namespace ColoringServer
             dataDir = Path.GetFullPath(dataDir);
 
             catalog = Catalog.Load(dataDir);
-            views = catalog.sketches.ToDictionary(s => s.id, s => s.views);
 
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -126,14 +121,15 @@ namespace ColoringServer
             if ((match = ViewPath.Match(path)).Success)
             {
                 int id = int.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
+                SketchEntry sketch = catalog.sketches.FirstOrDefault(s => s.id == id);
+                if (sketch == null)
+                {
+                    return NotFound(response);
+                }
                 int count;
                 lock (Gate)
                 {
-                    if (!views.ContainsKey(id))
-                    {
-                        return NotFound(response);
-                    }
-                    count = ++views[id];
+                    count = ++sketch.views;
                 }
                 return SendJson(response, new { views = count });
             }
@@ -175,14 +171,8 @@ namespace ColoringServer
             List<SketchEntry> ordered;
             lock (Gate)
             {
-                if (request.QueryString["ordering"] == "-views")
-                {
-                    ordered = sketches.OrderByDescending(s => views[s.id]).ThenByDescending(s => Created(s)).ThenByDescending(s => s.id).ToList();
-                }
-                else
-                {
-                    ordered = sketches.OrderByDescending(s => Created(s)).ThenByDescending(s => s.id).ToList();
-                }
+                bool byViews = request.QueryString["ordering"] == "-views";
+                ordered = sketches.OrderByDescending(s => byViews ? s.views : 0).ThenByDescending(s => s.created_at).ThenByDescending(s => s.id).ToList();
             }
 
             int pages = Math.Max(1, (ordered.Count + PageSize - 1) / PageSize);
@@ -206,11 +196,6 @@ namespace ColoringServer
                 previous = page > 1 ? PageUrl(link, request, page - 1) : null,
                 results
             });
-        }
-
-        private static DateTimeOffset Created(SketchEntry sketch)
-        {
-            return DateTimeOffset.Parse(sketch.created_at, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
