@@ -327,7 +327,7 @@ namespace Player
 
         // ===== lookups and formats =====
 
-        /// <summary>The active object with the name (NAME or NAME#N); throws with a message when none.</summary>
+        /// <summary>The active object with the name (NAME or NAME#N), or null.</summary>
         public static GameObject Find(string name)
         {
             int index = 0;
@@ -337,36 +337,7 @@ namespace Player
                 index = n;
                 name = name.Substring(0, hash);
             }
-            foreach (GameObject root in Runtime.SceneRoots())
-            {
-                GameObject found = Find(root, name, ref index);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
-
-        private static GameObject Find(GameObject go, string name, ref int index)
-        {
-            if (!go.activeSelf)
-            {
-                return null;
-            }
-            if (go.name == name && index-- == 0)
-            {
-                return go;
-            }
-            foreach (Transform child in go.transform)
-            {
-                GameObject found = Find(child.gameObject, name, ref index);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return null;
+            return Runtime.Find(name, index);
         }
 
         private static GameObject Get(string name)

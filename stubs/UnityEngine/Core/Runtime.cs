@@ -208,12 +208,12 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The first active scene object with exactly that name, depth first.</summary>
-        public static GameObject Find(string name)
+        /// <summary>The first (or the index-th, from 0) active scene object with exactly that name, depth first.</summary>
+        public static GameObject Find(string name, int index = 0)
         {
             foreach (GameObject go in SceneObjects())
             {
-                if (go.name == name && go.activeInHierarchy) return go;
+                if (go.name == name && go.activeInHierarchy && index-- == 0) return go;
             }
             return null;
         }
