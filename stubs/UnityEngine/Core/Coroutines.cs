@@ -169,7 +169,7 @@ namespace UnityEngine
         /// <summary>Records what the coroutine waits for; false when it may go on at once.</summary>
         private static bool SetWait(Coroutine co, object value)
         {
-            int next = Runtime.s_InFrame ? Runtime.s_FrameIndex + 1 : Runtime.s_FrameIndex;
+            int next = Runtime.NextFrame;
             co.m_ResumeFrame = next;
             co.m_WaitOn = value;
             switch (value)
@@ -303,7 +303,7 @@ namespace UnityEngine
             {
                 owner = owner,
                 name = name,
-                frame = Runtime.s_InFrame ? Runtime.s_FrameIndex + 1 : Runtime.s_FrameIndex,
+                frame = Runtime.NextFrame,
                 time = Runtime.s_Time + seconds
             });
         }

@@ -42,6 +42,12 @@ namespace UnityEngine
         internal static bool s_InFrame;
         internal static Phase s_Phase = Phase.Idle;
 
+        /// <summary>The first frame that work queued now runs in: the next one inside a frame, else the coming one.</summary>
+        internal static int NextFrame
+        {
+            get { return s_InFrame ? s_FrameIndex + 1 : s_FrameIndex; }
+        }
+
         private static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         private static readonly List<(string name, AsyncOperation op, int frame)> s_PendingLoads = new List<(string, AsyncOperation, int)>();
         private static int s_DeferDepth;
@@ -130,12 +136,6 @@ namespace UnityEngine
         public static void RunFrames(int n)
         {
             for (int i = 0; i < n; i++) Frame();
-        }
-
-        /// <summary>Runs as many frames as cover <paramref name="s"/> seconds of game time.</summary>
-        public static void RunSeconds(float s)
-        {
-            RunFrames((int)Math.Ceiling(s / DeltaTime - 1e-4));
         }
 
         /// <summary>Runs frames until <paramref name="cond"/> holds (checked before each frame), at most <paramref name="maxFrames"/>.</summary>
@@ -255,7 +255,7 @@ namespace UnityEngine
 
         internal static void RequestSceneLoad(string name, AsyncOperation op)
         {
-            s_PendingLoads.Add((name, op, s_InFrame ? s_FrameIndex + 1 : s_FrameIndex));
+            s_PendingLoads.Add((name, op, NextFrame));
         }
 
         private static void SceneLoads()
