@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -30,21 +29,13 @@ namespace ArtColoringBook.Tests
             this.backend = backend;
         }
 
-        private static Illustration Page => Get<Illustration>("Illustration");
+        private static Illustration Page => Play.Get<Illustration>("Illustration");
         private static Texture2D Shot => Page.GetTarget().GetTexture();
-        private static T Get<T>(string name) => Runtime.Find(name).GetComponent<T>();
         private static bool Active(string name) => Runtime.Find(name) != null;
         private static bool Spray() => Active("SprayModeButton") && !Active("FillModeButton");
-        private static string Buttons() => Get<Button>("UndoButton").interactable + " " + Get<Button>("RedoButton").interactable;
+        private static string Buttons() => Play.Get<Button>("UndoButton").interactable + " " + Play.Get<Button>("RedoButton").interactable;
 
         private static void Run(params string[] lines) => Array.ForEach(lines, line => Commands.Run(line));
-
-        private static void Until(Func<bool> done, string what)
-        {
-            Stopwatch clock = Stopwatch.StartNew();
-            Commands.Capture(() => { while (!done() && clock.ElapsedMilliseconds < 15000) Game.Frames(1); });
-            Assert.True(done(), what);
-        }
 
         /// <summary>Signs in a guest on a fresh data folder and opens sketch 11.</summary>
         private string Open()
@@ -58,19 +49,19 @@ namespace ArtColoringBook.Tests
             return dir;
         }
 
-        private static void Menu() => Until(() => Active("Racks") && Runtime.Find("Racks").GetComponentsInChildren<PreviewItem>().Count(p => p.image.texture != null) == 9, "the menu");
+        private static void Menu() => Play.Until(() => Active("Racks") && Runtime.Find("Racks").GetComponentsInChildren<PreviewItem>().Count(p => p.image.texture != null) == 9, "the menu");
 
         private static void Reopen()
         {
             Run("tapon Preview_11");
-            Until(() => Active("ColoringScene") && !Active("MenuScene") && !Active("LoadingPanel"), "the colouring scene");
+            Play.Until(() => Active("ColoringScene") && !Active("MenuScene") && !Active("LoadingPanel"), "the colouring scene");
         }
 
         /// <summary>Back to the menu, closing the rating question (its button listens a frame after it opens).</summary>
         private static void Back()
         {
             Run("click BackButton");
-            Until(() => Active("DoYouLikePopup") && Get<ArtColoringBook.Menu.Popups.CPopup>("DoYouLikePopup").Interactable, "the rating question");
+            Play.Until(() => Active("DoYouLikePopup") && Play.Get<ArtColoringBook.Menu.Popups.CPopup>("DoYouLikePopup").Interactable, "the rating question");
             Run("wait 0.1", "click DoYouLikePopupClose");
             Menu();
         }
@@ -157,7 +148,7 @@ namespace ArtColoringBook.Tests
             Shows(3, i => Color.Lerp(Red, new Color(0xFD / 255f, 0xD8 / 255f, 0x35 / 255f), (Array.IndexOf(zone, i) + 1f) / zone.Length));
 
             Choose("PATTERN", "Patterns_4");
-            SampleTexture stripes = Get<SampleTexture>("Patterns_4");
+            SampleTexture stripes = Play.Get<SampleTexture>("Patterns_4");
             Tap(64, 90);
             ShowsPattern(4, stripes.GetTexture(), stripes.GetColor(), stripes.isBlack, false);
         }
@@ -230,7 +221,7 @@ namespace ArtColoringBook.Tests
             string dir = Open();
             string[] files = { Path.Combine(dir, "11.txt"), Path.Combine(dir, "11_progress.png") };
             Tap(64, 30);
-            Until(() => files.All(File.Exists), "the saved fills and progress");
+            Play.Until(() => files.All(File.Exists), "the saved fills and progress");
 
             Run("click ResetButton");
             Assert.True(Active("ResetPanel")); // its Animator's "Open" shows it
@@ -252,15 +243,15 @@ namespace ArtColoringBook.Tests
             Tap(64, 30);
             Run("wait 1.8"); // 3 settling frames after the fill
             Assert.False(File.Exists(progress));
-            Until(() => File.Exists(progress), "the progress file");
+            Play.Until(() => File.Exists(progress), "the progress file");
 
             Back();
             // The preview lays the line art over the picture by its alpha.
             Color line = CController.Instance.User.GetLibrary().GetTexture(11).GetPixel(64, 30);
-            Color preview = ((Texture2D)Get<PreviewItem>("Preview_11").image.texture).GetPixel(64, 30);
+            Color preview = ((Texture2D)Play.Get<PreviewItem>("Preview_11").image.texture).GetPixel(64, 30);
             TestKit.SameColor(Color.Lerp(Red, new Color(line.r, line.g, line.b), line.a), preview, 0.003f);
             Run("click Tab_MyWorks");
-            Until(() => Runtime.Find("MyWorksContent").GetComponentsInChildren<PreviewItem>().Any(p => p.info.id == 11), "sketch 11 in My Works");
+            Play.Until(() => Runtime.Find("MyWorksContent").GetComponentsInChildren<PreviewItem>().Any(p => p.info.id == 11), "sketch 11 in My Works");
 
             Reopen();
             TestKit.SameColor(Red, Shot.GetPixel(64, 30), 0.003f);
@@ -271,7 +262,7 @@ namespace ArtColoringBook.Tests
         {
             Open();
             // Banner 1080 x 50/360 = 150 px on a 1920 px screen of reference 1920, plus 50.
-            Assert.Equal(200f, Get<RectTransform>("AdsBottom").sizeDelta.y);
+            Assert.Equal(200f, Play.Get<RectTransform>("AdsBottom").sizeDelta.y);
 
             PlayerPrefs.SetString("Jallera.RemoveAds", "true");
             Back();
@@ -286,7 +277,7 @@ namespace ArtColoringBook.Tests
             Run("click AllPalettesButton");
             Tap(64, 30);
             Assert.Equal(Color.white, Shot.GetPixel(64, 30));
-            Assert.Single(Get<Pack>("Pack_Recent").samples); // the swatch still joins Recent
+            Assert.Single(Play.Get<Pack>("Pack_Recent").samples); // the swatch still joins Recent
             Run("click AllPalettesButton", "click FillModeButton");
             Tap(64, 30);
             Tap(64, 30);

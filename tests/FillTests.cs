@@ -126,11 +126,7 @@ namespace ArtColoringBook.Tests
         public void Prepare_WithProgress_StartsFromItsPixels()
         {
             Runtime.Reset();
-            Texture2D progress = new Texture2D(2, 2);
-            progress.SetPixels(new[] { Red, Green, Blue, Color.black });
-            progress.Apply();
-
-            DirectTextureProcessor processor = Prepared(Map(2, 2, 0, 1, 1, 3), progress);
+            DirectTextureProcessor processor = Prepared(Map(2, 2, 0, 1, 1, 3), Pattern());
 
             Color[] pixels = processor.GetTexture().GetPixels();
             TestKit.SameColor(Red, pixels[0]);

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using ArtColoringBook.Coloring;
@@ -29,22 +28,11 @@ namespace ArtColoringBook.Tests
 
         private static string Run(params string[] lines) => string.Concat(lines.Select(Commands.Run));
 
-        private static T Get<T>(string name) where T : Component => Runtime.Find(name).GetComponent<T>();
-
-        private static Sample[] Samples(string pack) => Get<Pack>(pack).samples.Cast<Sample>().ToArray();
+        private static Sample[] Samples(string pack) => Play.Get<Pack>(pack).samples.Cast<Sample>().ToArray();
 
         private static Color Rgb(int rgb) => new Color((rgb >> 16) / 255f, (rgb >> 8 & 0xFF) / 255f, (rgb & 0xFF) / 255f);
 
-        private static Color Zone3() => Get<Illustration>("Illustration").GetTarget().GetTexture().GetPixel(64, 64);
-
-        private static void Until(Func<bool> done, string what)
-        {
-            for (Stopwatch clock = Stopwatch.StartNew(); !done() && clock.ElapsedMilliseconds < 15000;)
-            {
-                Commands.Capture(() => Game.Frames(1));
-            }
-            Assert.True(done(), what);
-        }
+        private static Color Zone3() => Play.Get<Illustration>("Illustration").GetTarget().GetTexture().GetPixel(64, 64);
 
         /// <summary>Boots (a new guest on a fresh folder when null) and opens sketch 11 from the menu.</summary>
         private string Open(string dir = null)
@@ -53,9 +41,9 @@ namespace ArtColoringBook.Tests
             Game.Boot(used, backend.Base);
             Commands.Capture(() => Game.Start("Login"));
             Run(dir == null ? "click GuestButton" : "wait 2.1");
-            Until(() => Runtime.Find("LoginScene") == null && Runtime.Find("Preview_11") is GameObject p && p.GetComponent<PreviewItem>().image.texture != null, "the menu");
+            Play.Until(() => Runtime.Find("LoginScene") == null && Runtime.Find("Preview_11") is GameObject p && p.GetComponent<PreviewItem>().image.texture != null, "the menu");
             Run("wait 0.5", "tapon Preview_11");
-            Until(() => Runtime.Find("MenuScene") == null && Runtime.Find("LoadingPanel") == null && Get<Illustration>("Illustration").GetTarget().GetTexture() != null, "the colouring scene");
+            Play.Until(() => Runtime.Find("MenuScene") == null && Runtime.Find("LoadingPanel") == null && Play.Get<Illustration>("Illustration").GetTarget().GetTexture() != null, "the colouring scene");
             return used;
         }
 
@@ -78,7 +66,7 @@ namespace ArtColoringBook.Tests
         public void Bar_Toggles_ShowsOneKind_LoadsAPalette_BlocksFills_AndEndsTheHint()
         {
             Open();
-            PalettesBar bar = Get<PalettesBar>("PalettesBar");
+            PalettesBar bar = Play.Get<PalettesBar>("PalettesBar");
             Color blank = Zone3();
             Assert.Equal(2, Regex.Matches(Run("wait 10"), "plays Roll").Count);
 
@@ -88,7 +76,7 @@ namespace ArtColoringBook.Tests
             Assert.Equal(new[] { "Gradient" }, bar.content.GetComponentsInChildren<PaletteButton>().Select(b => b.label.text));
 
             Run("click PaletteButton(Clone)#0", Fill);
-            Assert.Equal("Gradient", Get<Palette>("Palette").instance.rackName);
+            Assert.Equal("Gradient", Play.Get<Palette>("Palette").instance.rackName);
             Assert.Equal(new[] { "Gradient" }, bar.content.GetComponentsInChildren<PaletteButton>(true).Where(b => b.choosen.activeSelf).Select(b => b.label.text));
             Assert.Equal(blank, Zone3());
 
@@ -102,7 +90,7 @@ namespace ArtColoringBook.Tests
         public void Packs_SwipeAndLabelTapMove_AndOneSampleIsSelectedAcrossPacks()
         {
             Open();
-            Palette palette = Get<Palette>("Palette");
+            Palette palette = Play.Get<Palette>("Palette");
 
             // Basic_3, chosen again after Soft_2, is highlighted again.
             Run("tapon Basic_3", "wait 0.3", "drag 900 360 200 360 5", "tapon Soft_2");
@@ -144,9 +132,9 @@ namespace ArtColoringBook.Tests
 
             // Recent is two labels to the right, its samples in a row; the pattern repeats by icon.
             Run("tap 910 560", "wait 0.5", "tap 910 560", "wait 0.5", "tap 757 405");
-            Assert.Same(recent[3], Get<Palette>("Palette").Sample);
+            Assert.Same(recent[3], Play.Get<Palette>("Palette").Sample);
             Run("wait 0.3", "tap 322 405", Fill);
-            Assert.Same(recent[0], Get<Palette>("Palette").Sample);
+            Assert.Same(recent[0], Play.Get<Palette>("Palette").Sample);
             Assert.Equal(4, CController.Instance.data.RecentPalette.samples.Length);
         }
 
@@ -160,7 +148,7 @@ namespace ArtColoringBook.Tests
             UnityEngine.Object.FindObjectOfType<ExampleColorReceiver>().color = new Color(1f, 0.5f, 0f, 0.4f);
             Run("click ApplyColorButton");
             Assert.Equal(1f, ((SampleColor)Samples("Pack_Custom1")[1]).color.a);
-            TestKit.SameColor(green, Get<PaletteLabel>("Label_Custom1").background.color);
+            TestKit.SameColor(green, Play.Get<PaletteLabel>("Label_Custom1").background.color);
             Run("drag 900 360 200 360 5", "wait 0.3", "tapon Custom2_Picker", "pick 0 0 255", "click ApplyColorButton");
 
             Open(dir);
@@ -168,7 +156,7 @@ namespace ArtColoringBook.Tests
             Sample[] samples = Samples("Pack_Custom1");
             TestKit.SameColor(green, ((SampleColor)samples[0]).color);
             TestKit.SameColor(new Color(1f, 0.5f, 0f), ((SampleColor)samples[1]).color);
-            TestKit.SameColor(green, Get<PaletteLabel>("Label_Custom1").background.color);
+            TestKit.SameColor(green, Play.Get<PaletteLabel>("Label_Custom1").background.color);
 
             Run("drag 540 300 540 300 40");
             Assert.True(samples[0].IsRemoving() && samples[1].IsRemoving());
@@ -189,7 +177,7 @@ namespace ArtColoringBook.Tests
         public void AddToRecent_KeepsAtMost22NewestFirst_AndSkipsRepeats()
         {
             Open();
-            Controller palettes = Get<Controller>("Palettes");
+            Controller palettes = Play.Get<Controller>("Palettes");
             for (int i = 0; i < 23; i++) palettes.AddToRecent(NewColour(new Color(i / 32f, 0f, 0f)));
             palettes.AddToRecent(NewColour(new Color(5 / 32f, 0f, 0f)));
 

@@ -1,5 +1,3 @@
-using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using ArtColoringBook.Core;
@@ -32,27 +30,6 @@ namespace ArtColoringBook.Tests
             return Commands.Capture(() => Game.Start("Login"));
         }
 
-        /// <summary>Runs frames until the condition holds (at most 15 s of real time); returns what was printed.</summary>
-        private static string Until(Func<bool> done, string what)
-        {
-            string text = Commands.Capture(() =>
-            {
-                Stopwatch clock = Stopwatch.StartNew();
-                while (!done() && clock.ElapsedMilliseconds < 15000)
-                {
-                    Game.Frames(1);
-                }
-            });
-            Assert.True(done(), what + "; printed:\n" + text);
-            return text;
-        }
-
-        private static T Get<T>(string name) where T : Component
-        {
-            GameObject go = Runtime.Find(name);
-            return go == null ? null : go.GetComponent<T>();
-        }
-
         private static Category[] Pages()
         {
             return Runtime.Find("Racks").GetComponentsInChildren<Category>();
@@ -70,7 +47,7 @@ namespace ArtColoringBook.Tests
             string dir = TestKit.FreshEngine();
             Boot(dir);
             Commands.Run("click GuestButton");
-            Until(() => Runtime.Find("Racks") != null && Pages().Length > 0 && Shown(Pages()[0]).Length == 9, "the first page's previews");
+            Play.Until(() => Runtime.Find("Racks") != null && Pages().Length > 0 && Shown(Pages()[0]).Length == 9, "the first page's previews");
             return dir;
         }
 
@@ -87,7 +64,7 @@ namespace ArtColoringBook.Tests
 
             string signIn = Commands.Run("wait 0.3");
             Assert.Contains("Firebase: event First_Open", signIn);
-            Until(() => Runtime.Find("MenuScene") != null && Runtime.Find("LoginScene") == null, "the menu scene");
+            Play.Until(() => Runtime.Find("MenuScene") != null && Runtime.Find("LoginScene") == null, "the menu scene");
             Assert.NotNull(CController.Instance.User);
 
             Boot(dir);
@@ -104,7 +81,7 @@ namespace ArtColoringBook.Tests
             string text = Commands.Run("click GuestButton");
 
             Assert.Contains("Firebase: event First_Open", text);
-            Until(() => Runtime.Find("MenuScene") != null, "the menu scene");
+            Play.Until(() => Runtime.Find("MenuScene") != null, "the menu scene");
             Assert.True(Time.time < 1f, "signed in at " + Time.time + " s");
         }
 
@@ -124,18 +101,18 @@ namespace ArtColoringBook.Tests
             Assert.All(shapes.GetComponentsInChildren<PreviewItem>(), p => Assert.NotNull(p.transform.parent.parent.GetComponent<MenuElement>()));
 
             Commands.Run("scroll Category(Clone) 0 0");
-            Until(() => Shown(shapes).Length == 11, "the second server page of Shapes");
+            Play.Until(() => Shown(shapes).Length == 11, "the second server page of Shapes");
             Assert.Equal(new[] { 2, 1 }, Shown(shapes).Skip(9));
 
             // A leftward swipe on the rack goes to Patterns (12-14); leaving Shapes clears it.
             Commands.Run("drag 900 700 200 700 5");
-            Until(() => Shown(Pages()[1]).Length == 3, "the Patterns page");
+            Play.Until(() => Shown(Pages()[1]).Length == 3, "the Patterns page");
             Assert.Equal(new[] { 14, 13, 12 }, Shown(Pages()[1]));
             Assert.Empty(shapes.GetComponentsInChildren<PreviewItem>());
 
             // The Popular label: a filter category, requested by its code, most viewed first.
             string text = Commands.Run("tapon Label(Clone)#3");
-            text += Until(() => Shown(Pages()[3]).Length == 9, "the Popular page");
+            text += Play.Until(() => Shown(Pages()[3]).Length == 9, "the Popular page");
             Assert.Contains("Loading:?ordering=-views", text);
             Assert.Equal(new[] { 5, 14, 10, 7, 12, 2, 16, 9, 13 }, Shown(Pages()[3]));
         }
@@ -148,7 +125,7 @@ namespace ArtColoringBook.Tests
             Boot(dir, "http://127.0.0.1:" + Backend.FreePort());
             Commands.Run("click GuestButton");
 
-            Until(() => Runtime.Find("Labels") != null && Runtime.Find("Labels").GetComponentsInChildren<Label>().Length == 4, "the backup's labels");
+            Play.Until(() => Runtime.Find("Labels") != null && Runtime.Find("Labels").GetComponentsInChildren<Label>().Length == 4, "the backup's labels");
             Label[] labels = Runtime.Find("Labels").GetComponentsInChildren<Label>();
             Assert.Equal(new[] { "Shapes", "Patterns", "Mandalas", "Popular" }, labels.Select(l => l.label.text));
         }
@@ -157,18 +134,18 @@ namespace ArtColoringBook.Tests
         public void Tabs_ShowOneAtATime_WithTheirContent_AndInviteReachesFacebook()
         {
             string dir = OpenMenu();
-            Assert.False(Get<Button>("Tab_Library").interactable);
+            Assert.False(Play.Get<Button>("Tab_Library").interactable);
 
             Commands.Run("click Tab_MyWorks");
             Assert.Null(Runtime.Find("Library"));
             Assert.Empty(Runtime.Find("MyWorksContent").GetComponentsInChildren<PreviewItem>());
-            Assert.False(Get<Button>("Tab_MyWorks").interactable);
-            Assert.True(Get<Button>("Tab_Library").interactable);
+            Assert.False(Play.Get<Button>("Tab_MyWorks").interactable);
+            Assert.True(Play.Get<Button>("Tab_Library").interactable);
 
             string moreGames = Commands.Run("click Tab_MoreGames");
             Assert.Contains("AdMobManager: show native ad", moreGames);
-            Assert.False(Get<Button>("Tab_MoreGames").interactable);
-            Until(() => Runtime.Find("MoreGamesContainer").GetComponentsInChildren<AdElement>().Count(a => a.adImg.texture != null) == 3
+            Assert.False(Play.Get<Button>("Tab_MoreGames").interactable);
+            Play.Until(() => Runtime.Find("MoreGamesContainer").GetComponentsInChildren<AdElement>().Count(a => a.adImg.texture != null) == 3
                 && Runtime.Find("Pages").GetComponentsInChildren<CPageItem>().Length > 0, "the ads and page dots");
             // 3 tiles of 800 with 15 between in a 1080 view: 1080 / (2430 - 1080) = 0.8 of the range
             // a view, ceil(1 / 0.8) = 2 steps, 3 dots; the first one glows.
@@ -181,7 +158,7 @@ namespace ArtColoringBook.Tests
             Texture2D progress = new Texture2D(2, 2);
             File.WriteAllBytes(Path.Combine(dir, "11_progress.png"), progress.EncodeToPNG());
             Commands.Run("click Tab_MyWorks");
-            Until(() => Shown(Runtime.Find("MyWorksContent").transform).SequenceEqual(new[] { 11 }), "the started sketch in My Works");
+            Play.Until(() => Shown(Runtime.Find("MyWorksContent").transform).SequenceEqual(new[] { 11 }), "the started sketch in My Works");
         }
 
         [Fact]
@@ -189,31 +166,31 @@ namespace ArtColoringBook.Tests
         {
             string dir = OpenMenu();
             Commands.Run("drag 900 700 200 700 5");
-            Until(() => Shown(Pages()[1]).Length == 3, "the Patterns page");
+            Play.Until(() => Shown(Pages()[1]).Length == 3, "the Patterns page");
             Play.Wait(Play.Press("Preview_14"), "Coloring");
             Commands.Run("tap 540 1150");
-            Until(() => File.Exists(Path.Combine(dir, "14_progress.png")), "the progress of sketch 14");
-            Color[] coloured = ((Texture2D)Get<RawImage>("Target").texture).GetPixels();
+            Play.Until(() => File.Exists(Path.Combine(dir, "14_progress.png")), "the progress of sketch 14");
+            Color[] coloured = ((Texture2D)Play.Get<RawImage>("Target").texture).GetPixels();
 
             Boot(dir);
-            Until(() => Runtime.Find("Racks") != null && Pages().Length > 0 && Shown(Pages()[0]).Length == 9, "the first page after the restart");
+            Play.Until(() => Runtime.Find("Racks") != null && Pages().Length > 0 && Shown(Pages()[0]).Length == 9, "the first page after the restart");
             Assert.Null(CController.Instance.User.GetLibrary().categories[1].images);
             Commands.Run("click Tab_MyWorks");
-            Until(() => Shown(Runtime.Find("MyWorksContent").transform).SequenceEqual(new[] { 14 }), "sketch 14 in My Works");
+            Play.Until(() => Shown(Runtime.Find("MyWorksContent").transform).SequenceEqual(new[] { 14 }), "sketch 14 in My Works");
             Play.Wait(Play.Press("Preview_14"), "Coloring");
             Assert.Equal(14, CController.Instance.User.GetSelected());
-            Assert.Equal(coloured, ((Texture2D)Get<RawImage>("Target").texture).GetPixels());
+            Assert.Equal(coloured, ((Texture2D)Play.Get<RawImage>("Target").texture).GetPixels());
         }
 
         [Fact]
         public void TopAds_SlideToTheNextAd_AndATapOpensItsUrl()
         {
             OpenMenu();
-            RectTransform row = Get<RectTransform>("TopAdsContainer");
-            Until(() => row.GetComponentsInChildren<AdElement>().Count(a => a.adImg.texture != null) == 3, "the top ads");
+            RectTransform row = Play.Get<RectTransform>("TopAdsContainer");
+            Play.Until(() => row.GetComponentsInChildren<AdElement>().Count(a => a.adImg.texture != null) == 3, "the top ads");
 
             // The row starts on the first ad; sliding moves it one ad width (1080) left.
-            Until(() => row.anchoredPosition.x == -1080f, "the slide to the second ad");
+            Play.Until(() => row.anchoredPosition.x == -1080f, "the slide to the second ad");
 
             Assert.Contains("OpenURL: https://example.com/games/2", Commands.Run("tapon TopAds"));
         }
