@@ -182,11 +182,7 @@ namespace UnityEngine
         /// </summary>
         public static GameObject MakeTemplate(GameObject go)
         {
-            Transform t = go.transform;
-            if (t.m_Parent != null) t.m_Parent.m_Children.Remove(t);
-            else s_Roots.Remove(go);
-            t.m_Parent = null;
-            s_Templates.Remove(go);
+            Detach(go);
             s_Templates.Add(go);
             go.m_Kind = GameObject.Kind.Template;
             foreach (GameObject g in Tree(go))
@@ -459,11 +455,7 @@ namespace UnityEngine
                 }
             }
             if (go.m_Destroyed) return;
-            Transform t = go.transform;
-            if (t.m_Parent != null) t.m_Parent.m_Children.Remove(t);
-            else if (go.m_Kind == GameObject.Kind.Template) s_Templates.Remove(go);
-            else s_Roots.Remove(go);
-            t.m_Parent = null;
+            Detach(go);
             foreach (GameObject g in Tree(go))
             {
                 foreach (Component c in g.m_Components)
@@ -504,6 +496,16 @@ namespace UnityEngine
             c.m_Destroyed = true;
         }
 
+        /// <summary>Takes the object out of its parent's children, else out of the templates or the roots.</summary>
+        private static void Detach(GameObject go)
+        {
+            Transform t = go.transform;
+            if (t.m_Parent != null) t.m_Parent.m_Children.Remove(t);
+            else if (go.m_Kind == GameObject.Kind.Template) s_Templates.Remove(go);
+            else s_Roots.Remove(go);
+            t.m_Parent = null;
+        }
+
         /// <summary>Moves <paramref name="t"/> under <paramref name="parent"/> (null: a root) as the last child.</summary>
         internal static void Reparent(Transform t, Transform parent, bool worldPositionStays)
         {
@@ -525,9 +527,7 @@ namespace UnityEngine
             bool willBeActive = go.m_ActiveSelf && (parent == null || parent.gameObject.activeInHierarchy);
             if (wasActive && !willBeActive) Deactivating(go);
 
-            if (t.m_Parent != null) t.m_Parent.m_Children.Remove(t);
-            else if (go.m_Kind == GameObject.Kind.Template) s_Templates.Remove(go);
-            else s_Roots.Remove(go);
+            Detach(go);
             t.m_Parent = parent;
             if (parent != null)
             {
