@@ -38,7 +38,6 @@ namespace UnityEngine
             if (parent == null)
             {
                 Runtime.s_Roots.Add(clone);
-                Runtime.Wake(clone);
             }
             else if (worldPositionStays)
             {
@@ -46,14 +45,13 @@ namespace UnityEngine
                 clone.m_ActiveSelf = false;
                 clone.transform.SetParent(parent, true);
                 clone.m_ActiveSelf = source.m_ActiveSelf;
-                Runtime.Wake(clone);
             }
             else
             {
                 clone.transform.m_Parent = parent;
                 parent.m_Children.Add(clone.transform);
-                Runtime.Wake(clone);
             }
+            Runtime.Wake(clone);
             return original is GameObject ? clone : (Object)map[original];
         }
 

@@ -20,6 +20,7 @@ namespace UnityEngine
         private static string s_LoadedDir;
         private static DateTime s_LoadedStamp;
         private static Store s_Store = new Store();
+        private static readonly JsonSerializerOptions s_Indented = new JsonSerializerOptions { WriteIndented = true };
 
         /// <summary>The file's shape.</summary>
         private class Store
@@ -127,7 +128,7 @@ namespace UnityEngine
             Directory.CreateDirectory(s_LoadedDir);
             string path = Path.Combine(s_LoadedDir, FileName);
             string tmp = path + ".tmp";
-            File.WriteAllText(tmp, JsonSerializer.Serialize(s_Store, new JsonSerializerOptions { WriteIndented = true }));
+            File.WriteAllText(tmp, JsonSerializer.Serialize(s_Store, s_Indented));
             File.Move(tmp, path, true);
             s_LoadedStamp = File.GetLastWriteTimeUtc(path);
         }
