@@ -122,6 +122,22 @@ namespace Player
             return sprite;
         }
 
+        /// <summary>
+        /// A vertical scroll on <paramref name="go"/> (of the given height) whose content, hung from
+        /// its top, stacks its children 20 apart; returns the content.
+        /// </summary>
+        public static RectTransform ScrollColumn(GameObject go, string contentName, float height)
+        {
+            RectTransform content = Rect(Node(contentName, go.transform, 0, height / 2f, 1080, 0));
+            content.pivot = new Vector2(0.5f, 1f);
+            StackLayout column = content.gameObject.AddComponent<StackLayout>();
+            column.vertical = true;
+            column.fit = true;
+            column.spacing = 20;
+            Scroll(go, content, true);
+            return content;
+        }
+
         /// <summary>A vertical or horizontal ScrollRect on <paramref name="go"/> moving <paramref name="content"/>.</summary>
         public static ScrollRect Scroll(GameObject go, RectTransform content, bool vertical)
         {

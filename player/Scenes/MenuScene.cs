@@ -125,15 +125,9 @@ namespace Player.Scenes
         {
             GameObject go = Ui.Node("MyWorksPage", parent, 0, PageY, 1080, PageHeight);
             go.AddComponent<BoxCollider2D>();
-            GameObject content = Ui.Node("MyWorksContent", go.transform, 0, PageHeight / 2f, 1080, 0);
-            Ui.Rect(content).pivot = new Vector2(0.5f, 1f);
-            StackLayout column = content.AddComponent<StackLayout>();
-            column.vertical = true;
-            column.fit = true;
-            column.spacing = 20;
-            Ui.Scroll(go, Ui.Rect(content), true);
+            RectTransform content = Ui.ScrollColumn(go, "MyWorksContent", PageHeight);
             MyCategory category = go.AddComponent<MyCategory>();
-            category.Content = Ui.Rect(content);
+            category.Content = content;
             category.scene = scene;
             return category;
         }

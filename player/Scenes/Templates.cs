@@ -44,15 +44,9 @@ namespace Player.Scenes
         private static GameObject CategoryTemplate()
         {
             GameObject go = Ui.Node("Category", null, 0, 0, 1080, PageHeight);
-            GameObject content = Ui.Node("Content", go.transform, 0, PageHeight / 2f, 1080, 0);
-            Ui.Rect(content).pivot = new Vector2(0.5f, 1f);
-            StackLayout column = content.AddComponent<StackLayout>();
-            column.vertical = true;
-            column.fit = true;
-            column.spacing = 20;
             go.AddComponent<LayoutElement>();
-            Ui.Scroll(go, Ui.Rect(content), true);
-            go.AddComponent<Category>().Content = Ui.Rect(content);
+            RectTransform content = Ui.ScrollColumn(go, "Content", PageHeight);
+            go.AddComponent<Category>().Content = content;
             return Runtime.MakeTemplate(go);
         }
 
