@@ -82,7 +82,7 @@ namespace Player
                     Need(w, 3);
                     return Settled(Tap(new Vector2(Num(w[1]), Num(w[2]))));
                 case "tapon":
-                    return Settled(Tap(Runtime.ScreenRect(Rt(Get(rest))).center));
+                    return Settled(Tap(Runtime.ScreenRect(Ui.Rect(Get(rest))).center));
                 case "drag":
                     Need(w, 5);
                     return Settled(Drag(new Vector2(Num(w[1]), Num(w[2])), new Vector2(Num(w[3]), Num(w[4])), w.Length > 5 ? (int)Num(w[5]) : DragFrames));
@@ -352,11 +352,6 @@ namespace Player
                 throw new ArgumentException("no active object named " + name);
             }
             return go;
-        }
-
-        private static RectTransform Rt(GameObject go)
-        {
-            return (RectTransform)go.transform;
         }
 
         /// <summary>The UI button that a press at the point reaches: the topmost graphic's, if it is in one.</summary>
